@@ -1,0 +1,5 @@
+/// <summary>
+/// Declares nothing of its own; all behaviour comes from WidgetFactoryComp.
+/// </summary>
+public class ActionProgressWidgetController : WidgetFactoryComp {
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Declares no members; relies wholly on the inherited WidgetFactoryComp behaviour.
+/// </summary>
+public class CardsSelectWidgetController : WidgetFactoryComp {
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+using Newtonsoft.Json;
+using Dramevio.Common.Requests.Core;
+using Dramevio.Common.Utils;
+
+namespace Dramevio.Common.Requests.Auth
+{
+    public class LoginResponse : DataResponse
+    {
+        public int ErrorCode = 3;
+        public string ErrorDescription;
+        public string SessionId;
+        public string UserId;
+        public string NickName;
+        public string Result;
+        [JsonProperty("signinId")]
+        public string SigninId;
+    }
+}

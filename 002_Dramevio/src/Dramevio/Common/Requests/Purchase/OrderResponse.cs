@@ -1,0 +1,7 @@
+namespace Dramevio.Common.Requests.Purchase
+{
+	public class OrderResponse
+	{
+		public string orderId;
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Dramevio.UI.Widgets
+{
+    /// <summary>
+    /// Factory component for the HUD widget.
+    /// </summary>
+    public class LobbyHUDWidgetController : WidgetFactoryComp
+    {
+    }
+}

@@ -1,0 +1,5 @@
+/// <summary>
+/// Empty subclass; creation behaviour comes wholly from WidgetFactoryComp.
+/// </summary>
+public class GamePointsWidgetController : WidgetFactoryComp {
+}

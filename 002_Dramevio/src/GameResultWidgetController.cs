@@ -1,0 +1,5 @@
+/// <summary>
+/// Declares nothing of its own; it relies on WidgetFactoryComp.
+/// </summary>
+public class GameResultWidgetController : WidgetFactoryComp {
+}

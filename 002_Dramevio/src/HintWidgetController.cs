@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds no members; all behaviour is inherited from WidgetFactoryComp.
+/// </summary>
+public class HintWidgetController : WidgetFactoryComp {
+}

@@ -1,0 +1,5 @@
+/// <summary>
+/// Declares no members; creation is entirely WidgetFactoryComp's inherited behaviour.
+/// </summary>
+public class InspectItemsWidgetController : WidgetFactoryComp {
+}

@@ -1,0 +1,5 @@
+/// <summary>
+/// Adds nothing; creation comes entirely from the WidgetFactoryComp base.
+/// </summary>
+public class ReportWidgetController : WidgetFactoryComp {
+}
