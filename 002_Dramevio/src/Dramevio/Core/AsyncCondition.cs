@@ -29,7 +29,7 @@ namespace Dramevio.Core
  
         private readonly List<AsyncCondition> _afterConditions;
  
-        public event Action OnComplete;
+        public event System.Action OnComplete;
  
         public CompletionState State { get; private set; }
  
@@ -37,7 +37,7 @@ namespace Dramevio.Core
         /// Private so every instance is either started by Create or chained through After, never
         /// left unscheduled.
         /// </summary>
-        private AsyncCondition(Func<bool> predicate, Action onComplete, float delay)
+        private AsyncCondition(Func<bool> predicate, System.Action onComplete, float delay)
         {
             _delay          = delay;
             _predicate      = predicate;
@@ -47,14 +47,14 @@ namespace Dramevio.Core
             State       = CompletionState.Initialized;
         }
 
-        public static AsyncCondition Create(Func<bool> predicate, Action onComplete, float delay = 0f)
+        public static AsyncCondition Create(Func<bool> predicate, System.Action onComplete, float delay = 0f)
         {
             var condition = new AsyncCondition(predicate, onComplete, delay);
             CoroutinesManager.Async(condition.Await());
             return condition;
         }
 
-        public static AsyncCondition Await(float amount, Action onComplete)
+        public static AsyncCondition Await(float amount, System.Action onComplete)
         {
             return Create(null, onComplete, amount);
         }
@@ -63,7 +63,7 @@ namespace Dramevio.Core
         /// Chains a follow-up that starts only when this one completes; if already Completed it
         /// starts at once.
         /// </summary>
-        public AsyncCondition After(Func<bool> predicate, Action onComplete, float delay = 0f)
+        public AsyncCondition After(Func<bool> predicate, System.Action onComplete, float delay = 0f)
         {
             var future = new AsyncCondition(predicate, onComplete, delay);
  

@@ -18,7 +18,7 @@ namespace Dramevio.Core
             // Looked up on each start; the target must carry a component implementing
             // ITransparent.
             _renderTarget = (ITransparent)aTarget.GetComponent(typeof(ITransparent));
-            if (this._target == null)
+            if (this._renderTarget == null)
             {
                 throw new System.Exception("\"" + aTarget.name + "\"doest not support ITransparent interface.");
             }

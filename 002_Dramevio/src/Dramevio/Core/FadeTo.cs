@@ -27,7 +27,7 @@ namespace Dramevio.Core
         {
             base.StartWithTarget(aTarget);
             _renderTarget = (ITransparent)aTarget.GetComponent(typeof(ITransparent));
-            if (_target != null)
+            if (_renderTarget != null)
             {
                 // The start opacity is read when started, so the fade begins from the current
                 // value.

@@ -1,0 +1,9 @@
+/// <summary>
+/// Timer state: a new timer is Stoped until started.
+/// </summary>
+public enum TimerStates
+{
+    Stoped,
+    Started,
+    Paused
+}

@@ -1,0 +1,42 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Dramevio.Tests
+{
+    /// <summary>
+    /// Gives each test an empty world and its own data folder, as a fresh start of the player would.
+    /// </summary>
+    public abstract class World : IDisposable
+    {
+        protected readonly string DataPath;
+
+        protected World()
+        {
+            Clear();
+            DataPath = Path.Combine(Path.GetTempPath(), "dramevio-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(DataPath);
+            Application.persistentDataPath = DataPath;
+        }
+
+        public virtual void Dispose()
+        {
+            Clear();
+        }
+
+        private static void Clear()
+        {
+            foreach (var go in UnityEngine.Object.FindObjectsOfType<GameObject>())
+                if (go.transform.parent == null) UnityEngine.Object.DestroyImmediate(go);
+            EngineLoop.Step(0f);
+        }
+
+        protected static void Frames(int count, float deltaTime = 0.1f)
+        {
+            for (int i = 0; i < count; i++) EngineLoop.Step(deltaTime);
+        }
+    }
+}
