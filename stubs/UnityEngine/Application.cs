@@ -7,7 +7,7 @@ using Newtonsoft.Json;
 
 namespace UnityEngine
 {
-    public static class Application
+    public static partial class Application
     {
         private static string _persistentDataPath;
 

@@ -5,7 +5,7 @@ using System.Collections;
 
 namespace UnityEngine
 {
-    public class Component : Object
+    public partial class Component : Object
     {
         private GameObject _gameObject;
         internal bool Awoken;
@@ -77,7 +77,7 @@ namespace UnityEngine
         }
     }
 
-    public class Behaviour : Component
+    public partial class Behaviour : Component
     {
         private bool _enabled = true;
         internal bool StartCalled;
@@ -105,7 +105,7 @@ namespace UnityEngine
         }
     }
 
-    public class MonoBehaviour : Behaviour
+    public partial class MonoBehaviour : Behaviour
     {
         public bool useGUILayout { get; set; }
 

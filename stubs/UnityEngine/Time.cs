@@ -1,7 +1,7 @@
 // Stand-in for Unity's Time: the clocks advance only with EngineLoop.Step, so runs are repeatable.
 namespace UnityEngine
 {
-    public static class Time
+    public static partial class Time
     {
         private static float _timeScale = 1f;
 

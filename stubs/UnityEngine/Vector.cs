@@ -5,7 +5,7 @@ using System;
 namespace UnityEngine
 {
     [Serializable]
-    public struct Vector2
+    public partial struct Vector2
     {
         public float x;
         public float y;
@@ -81,7 +81,7 @@ namespace UnityEngine
     }
 
     [Serializable]
-    public struct Vector3
+    public partial struct Vector3
     {
         public float x;
         public float y;
