@@ -17,7 +17,7 @@ namespace GameServer
 
             using (var server = Server.Start(port, args.Length > 1 ? int.Parse(args[1]) : port + 1))
             {
-                Console.WriteLine("Game server stand-in on http://127.0.0.1:" + server.Port);
+                Console.WriteLine("Game server stand-in on http://127.0.0.1:" + server.Port + ", speech server on 127.0.0.1:" + server.SpeechPort);
                 server.WaitForShutdown();
             }
             return 0;

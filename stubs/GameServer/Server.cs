@@ -1,6 +1,6 @@
-// Stands in for the game's HTTP server (and names the speech server's address): a Kestrel program
+// Stands in for the game's HTTP server (and starts the speech server, SpeechServer): a Kestrel program
 // on 127.0.0.1 that answers by path whatever the host, so the client reaches it through an HTTP
-// proxy with its own host names. Start it with Server.Start; dispose the handle to stop it.
+// proxy with its own host names. Start both with Server.Start; dispose the handle to stop them.
 using System;
 using System.Linq;
 using System.Net;
@@ -19,7 +19,7 @@ namespace GameServer
         // Folder for state.json when Start is given none; without either the state lives in memory.
         public const string STATE_DIR_VARIABLE = "GAMESERVER_STATE_DIR";
 
-        // Port 0 takes a free port; the handle tells which.
+        // Port 0 takes a free port (for either server); the handle tells which.
         public static ServerHandle Start(int port, int speechPort, string stateDir = null)
         {
             var builder = WebApplication.CreateSlimBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
@@ -27,14 +27,15 @@ namespace GameServer
             builder.WebHost.UseKestrel(options => options.Listen(IPAddress.Loopback, port));
 
             var app = builder.Build();
+            var speech = new SpeechServer(speechPort);
             var state = GameState.Open(stateDir ?? Environment.GetEnvironmentVariable(STATE_DIR_VARIABLE));
-            var routes = new Routes(System.IO.Path.Combine(AppContext.BaseDirectory, "data"), state, speechPort);
+            var routes = new Routes(System.IO.Path.Combine(AppContext.BaseDirectory, "data"), state, speech.Port);
             app.Run(routes.Handle);
             app.StartAsync().GetAwaiter().GetResult();
 
             var address = app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
             routes.Port = new Uri(address).Port;
-            return new ServerHandle(app, routes);
+            return new ServerHandle(app, routes, speech);
         }
     }
 
@@ -42,16 +43,23 @@ namespace GameServer
     {
         private readonly WebApplication _app;
         private readonly Routes _routes;
+        private readonly SpeechServer _speech;
 
-        internal ServerHandle(WebApplication app, Routes routes)
+        internal ServerHandle(WebApplication app, Routes routes, SpeechServer speech)
         {
             _app = app;
             _routes = routes;
+            _speech = speech;
         }
 
         public int Port
         {
             get { return _routes.Port; }
+        }
+
+        public int SpeechPort
+        {
+            get { return _speech.Port; }
         }
 
         // Stands in for the store's receipt check: closeOrder pays an order only with a receipt
@@ -70,9 +78,10 @@ namespace GameServer
             _app.WaitForShutdownAsync().GetAwaiter().GetResult();
         }
 
-        // Stops the server.
+        // Stops both servers.
         public void Dispose()
         {
+            _speech.Dispose();
             _app.StopAsync().GetAwaiter().GetResult();
             _app.DisposeAsync().AsTask().GetAwaiter().GetResult();
         }
