@@ -7,12 +7,20 @@ public class UILabel : UIWidget
     private const int FontSize = 16;
 
     [SerializeField] private string mText = "";
+    [SerializeField] private NGUIText.Alignment mAlignment = NGUIText.Alignment.Automatic;
 
     /// <summary>A property, as NGUI's is, so that bindings can set it by reflection; null becomes "".</summary>
     public string text
     {
         get { return mText; }
         set { mText = value ?? ""; }
+    }
+
+    /// <summary>How the lines sit in the label's width (Automatic follows the pivot: left).</summary>
+    public NGUIText.Alignment alignment
+    {
+        get { return mAlignment; }
+        set { mAlignment = value; }
     }
 
     /// <summary>The text as printed; the stand-in neither wraps nor shrinks it.</summary>
@@ -32,5 +40,17 @@ public class UILabel : UIWidget
             foreach (var line in lines) longest = Mathf.Max(longest, line.Length);
             return new Vector2(longest * FontSize * 0.5f, lines.Length * FontSize);
         }
+    }
+}
+
+public static class NGUIText
+{
+    public enum Alignment
+    {
+        Automatic,
+        Left,
+        Center,
+        Right,
+        Justified
     }
 }

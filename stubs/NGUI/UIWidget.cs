@@ -55,6 +55,12 @@ public abstract class UIRect : MonoBehaviour
         UpdateAnchors();
     }
 
+    /// <summary>As NGUI's default, an anchored rectangle follows its anchors every frame.</summary>
+    protected virtual void Update()
+    {
+        UpdateAnchors();
+    }
+
     /// <summary>Anchor targets are read afresh on each update, so there is nothing cached to reset.</summary>
     public void ResetAnchors()
     {
