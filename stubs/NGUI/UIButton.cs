@@ -68,7 +68,7 @@ public class UIButtonColor : MonoBehaviour
     }
 
     /// <summary>Gives the target widget the colour of the state (at once: the stand-in does not fade colours).</summary>
-    public void UpdateColor(bool instant)
+    protected void UpdateColor(bool instant)
     {
         if (tweenTarget == null) return;
         var w = tweenTarget.GetComponent<UIWidget>();
