@@ -377,7 +377,7 @@ namespace Dramevio.Core
             }
             public void Clear()
             {
-                _lastOpenedPackage = "toggle1";
+                _lastOpenedCategory = "toggle1";
                 _currentTopicID = null;
                 _lastOpenedPackage = null;
             }

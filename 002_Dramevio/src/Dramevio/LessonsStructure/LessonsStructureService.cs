@@ -226,7 +226,7 @@ namespace Dramevio.LessonsStructure
                         if (ownedPackagesData.TryGetValue(package.Id, out packageData))
                         {
                             package.ExpirationDate = packageData.expires;
-                            package.Owned = packageData.expires > DateTime.Now.ToBinary();
+                            package.Owned = DateTime.FromBinary(packageData.expires).ToUniversalTime() > DateTime.UtcNow;
                         }
                         else
                         {

@@ -52,7 +52,7 @@ namespace Dramevio.Common.Caching
 
     private static void CacheStrings(string language, string dictionaryName, string json, long timestamp)
     {
-      long oldTimestamp = Dramevio.Common.Localization.LocalDbManager.GetDictionaryTimestamp(dictionaryName, language);
+      long oldTimestamp = LocalDbManager.GetDictionaryTimestamp(dictionaryName, language);
 
       // Only strictly newer data replaces the cache; equal or older timestamps are ignored. A
       // missing row reads as -1, so any non-negative timestamp gets written.
@@ -68,7 +68,7 @@ namespace Dramevio.Common.Caching
             Language = language,
             Timestamp = timestamp,
           };
-          Dramevio.Common.Localization.LocalDbManager.AddOrUpdateLocalization(dictionary);
+          LocalDbManager.AddOrUpdateLocalization(dictionary);
         }
       }
     }
@@ -84,7 +84,7 @@ namespace Dramevio.Common.Caching
 
     private static Dictionary<string, string> GetStringsFromDictionary(string key, string language)
     {
-      DbTableModelDictionary localization = Dramevio.Common.Localization.LocalDbManager.GetDictionary(key, language);
+      DbTableModelDictionary localization = LocalDbManager.GetDictionary(key, language);
 
       // A missing dictionary gives an empty map rather than null, so callers can look up keys
       // directly. The problem is only logged.
@@ -104,7 +104,7 @@ namespace Dramevio.Common.Caching
 
       foreach (var dictionaryName in keys.Distinct())
       {
-        long timestamp = Dramevio.Common.Localization.LocalDbManager.GetDictionaryTimestamp(dictionaryName, language);
+        long timestamp = LocalDbManager.GetDictionaryTimestamp(dictionaryName, language);
         // "packages" always reports 0, so the remote copy is always fetched.
         if (timestamp == -1 || dictionaryName == "packages")
         {

@@ -1,0 +1,26 @@
+// Namespaces that files of the program import although nothing of this fragment lives in them. Each holds one
+// empty marker, so that the using directives resolve.
+namespace Dramevio.Social
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Dramevio.Core.Logging
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Dramevio.Core.Saving
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Dramevio.Common.Localization.Features
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Dramevio.Common.Localization.Model
+{
+    internal static class NamespaceMarker { }
+}
