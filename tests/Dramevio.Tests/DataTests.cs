@@ -4,9 +4,11 @@ using System.Linq;
 using Dramevio.Common.AppResourcesEditor.Model;
 using Dramevio.Common.Caching;
 using Dramevio.Common.Localization;
+using Dramevio.Common.Resources;
 using Dramevio.Common.Requests.Remote;
 using Dramevio.Common.Utils;
 using Dramevio.Core;
+using UnityEngine;
 using Xunit;
 
 namespace Dramevio.Tests
@@ -49,8 +51,15 @@ namespace Dramevio.Tests
 
             manager.UpdateCurrentSet("en_US", new List<string>());
             Assert.Equal("OK", CommonLocalization.Ok);
+            var label = new GameObject("ok").AddComponent<UILabel>();
+            LocalizationBinding.CreateBinding(label, "text", "ok");
+            Frames(1);
+            Assert.Equal("OK", label.text);
+
             manager.UpdateCurrentSet("th_TH", new List<string>());
             Assert.Equal("ตกลง", CommonLocalization.Ok);
+            ResourceManager.Instance.UpdateAllBindings();
+            Assert.Equal("ตกลง", label.text);
             Assert.Equal("no-such-key", LocalizationManager.GetString("no-such-key"));
         }
 
