@@ -117,7 +117,7 @@ public class SprayMinigame : Minigame
     private void OnMinigameProgressChange(float progress)
     {
         _gameUIScene.progressWidget.Progress = progress;
-        if (Dramevio.Hospitality.Lessons.LessonBehaviour.Current.minigameMode == MinigameMode.MM_SHOW_COMPLETE_BUTTON)
+        if (Dramevio.Hospitality.Lessons.LessonBehaviour.Current.minigameMode == MinigameMode.Practice)
         {
             // In this mode the button appears only at about full progress (within 0.01 of 1); in
             // every other mode any progress change shows it.

@@ -5,7 +5,7 @@ using AppNavigationService;
 using Game.Scenario.Tasks;
 using Newtonsoft.Json;
 using Dramevio.Common.Tasks;
-using Dramevio.GameEntity.Properties.DragProperty;
+using static Dramevio.GameEntity.Properties.DragProperty;
 using Dramevio.GameEntity.Variables;
 using Dramevio.Hospitality.Lessons;
 using UnityEngine;

@@ -128,7 +128,7 @@ public class Wipe2Minigame : Minigame
     private void OnMinigameProgressChange(float progress)
     {
         _gameUIScene.progressWidget.Progress = progress;
-        if (LessonBehaviour.Current.minigameMode == MinigameModes.HardMode)
+        if (LessonBehaviour.Current.minigameMode == MinigameMode.Practice)
         {
             // In hard mode the finish button shows only once progress is within 0.01 of 1; the
             // clamp keeps progress above 1 from failing that test.

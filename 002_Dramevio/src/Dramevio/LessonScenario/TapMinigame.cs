@@ -9,7 +9,7 @@ using Newtonsoft.Json.Converters;
 using Dramevio.Common.Tasks;
 using Dramevio.GameEntity;
 using Dramevio.GameEntity.Properties;
-using Dramevio.GameEntity.Properties.DragProperty;
+using static Dramevio.GameEntity.Properties.DragProperty;
 using Dramevio.GameEntity.Variables;
 using Dramevio.Hospitality.Lessons;
 using UnityEngine;

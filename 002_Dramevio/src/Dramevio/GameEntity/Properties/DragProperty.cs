@@ -35,7 +35,7 @@ namespace Dramevio.GameEntity.Properties
             // The collider is put on the surface layer, so the surface raycasts in the drag
             // controllers can also hit it; it is disabled during a drag for that reason.
             dragCollider.gameObject.layer = LayerMask.NameToLayer(SurfaceProperty.SURFACE_LAYER_NAME);
-            GameObjectBehaviour go = goBehaviour ? goBehaviour : goBehaviour.GetComponent<GameObjectBehaviour>();
+            GameObjectBehaviour go = goBehaviour ? goBehaviour : GetComponent<GameObjectBehaviour>();
             
             EasyTouch.On_DragStart += On_DragStart;
             EasyTouch.On_Drag += On_Drag;
