@@ -111,22 +111,21 @@ namespace Dramevio.Hospitality.Lessons
             {
                 // Each report becomes a package holding one lesson, and the report's score is used
                 // as that lesson's maxScore.
-                LearningProgressResponse.PackageProgress packageProgress = new LearningProgressResponse.PackageProgress
+                LearningProgressResponse.PackageProgress packageProgress;
+                if (!progress.learningProgress.TryGetValue(report.packageid, out packageProgress))
                 {
-                    lessonsNorm =
-                    { 
-                        { 
-                            report.lessonid, 
-                            new LearningProgressResponse.LessonProgress
-                            {
-                                maxScore = report.score
-                            }
-                        }
-                    },
-                    points = report.points
-                };
+                    packageProgress = new LearningProgressResponse.PackageProgress();
+                    progress.learningProgress.Add(report.packageid, packageProgress);
+                }
 
-                progress.learningProgress.Add(report.packageid, packageProgress);
+                // Reports of one package add up their points and keep each lesson's best score.
+                LearningProgressResponse.LessonProgress lessonProgress;
+                packageProgress.lessonsNorm.TryGetValue(report.lessonid, out lessonProgress);
+                packageProgress.lessonsNorm[report.lessonid] = new LearningProgressResponse.LessonProgress
+                {
+                    maxScore = lessonProgress == null ? report.score : Mathf.Max(lessonProgress.maxScore, report.score)
+                };
+                packageProgress.points += report.points;
             }
             
             return progress;
