@@ -1,14 +1,32 @@
 using System.Collections.Generic;
 using System.IO;
+using Dramevio.Common.Requests.Auth;
+using Dramevio.Hospitality.Common.VideoServices;
 using Dramevio.Hospitality.DataManagment.Receivers;
+using Dramevio.LessonsStructure.Model;
 using UnityEngine;
 
-// The part of App that the settings and the lesson tree use, while App.cs still waits for navigation, NGUI and
-// the network types. Its members are App.cs's own; this file goes when App.cs comes into the build.
+// The part of App that the settings, the lesson tree and the receivers use, while App.cs still waits for
+// navigation. Its members are App.cs's own; this file goes when App.cs comes into the build.
 public class App : UnitySingleton<App>
 {
+    private List<Category> _lessons;
     private LessonsSettings _lessonsSettings;
+    private VideoDataResponse _videoData;
+    private SpidInfoResponse _spidInfo;
     private Dictionary<string, List<string>> _packagesByFeatures = new Dictionary<string, List<string>>();
+
+    public List<Category> Lessons
+    {
+        get
+        {
+            return _lessons;
+        }
+        set
+        {
+            _lessons = value;
+        }
+    }
 
     public Dictionary<string, List<string>> PackagesByFeatures
     {
@@ -32,6 +50,35 @@ public class App : UnitySingleton<App>
         {
             _lessonsSettings = value;
         }
+    }
+
+    public VideoDataResponse VideoData
+    {
+        get
+        {
+            return _videoData;
+        }
+        set
+        {
+            _videoData = value;
+        }
+    }
+
+    public SpidInfoResponse SpidInfo
+    {
+        get
+        {
+            return _spidInfo;
+        }
+        set
+        {
+            _spidInfo = value;
+        }
+    }
+
+    public ServerInfoData ServerInfo
+    {
+        get { return SpidInfo == null ? null : SpidInfo.serverInfo; }
     }
 
     /// <summary>

@@ -32,11 +32,11 @@ public static class DramevioFileUtils
 	/// only on an Android device.
 	/// </summary>
 	public static bool FileExistsInStreamingAssets(string filepath) {
+		bool disassark = true;
+		try {
 		var androidJavaClass = new UnityEngine.AndroidJavaClass("com.unity3d.player.UnityPlayer");
 		var androidJavaObject = androidJavaClass.GetStatic<UnityEngine.AndroidJavaObject>("currentActivity");
 		var allAssetsJO = androidJavaObject.Call<UnityEngine.AndroidJavaObject>("getAssets");
-		bool disassark = true;
-		try {
 			var formationsJO = allAssetsJO.Call<UnityEngine.AndroidJavaObject>("open", filepath);
 		} catch {
 			disassark = false;

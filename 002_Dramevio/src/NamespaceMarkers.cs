@@ -24,3 +24,23 @@ namespace Dramevio.Common.Localization.Model
 {
     internal static class NamespaceMarker { }
 }
+
+namespace Dramevio.Core.enums
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Dramevio.PlatformUtils
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Dramevio.StringExtentions
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Dramevio.Common.Requests.States
+{
+    internal static class NamespaceMarker { }
+}

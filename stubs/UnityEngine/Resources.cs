@@ -73,7 +73,7 @@ namespace UnityEngine
         }
 
         /// <summary>A prefab is an asset, not part of the scene: Find does not see it, and Instantiate copies it in.</summary>
-        private static GameObject Prefab(string name)
+        internal static GameObject Prefab(string name)
         {
             var go = new GameObject(name, true);
             Object.Live.Remove(go.transform);

@@ -457,7 +457,7 @@ public static class ResponseCaching
         return new Requests.Remote.OwnedPackagesResponse
         {
             ownedPackages = Utils.Json.DeserializeFromString<Dictionary<string, Requests.Remote.OwnedPackagesResponse.PackageOwnershipData>>(user.OwnedPackages ?? string.Empty),
-            ownedPackagesTimestamp = user.OwnedPackagesTimestamp
+            ownedPackagesTimestamp = (long)user.OwnedPackagesTimestamp
         };
     }
 
@@ -467,7 +467,7 @@ public static class ResponseCaching
         return new Requests.Remote.LearningProgressResponse
         {
             learningProgress = Utils.Json.DeserializeFromString<Dictionary<string, Requests.Remote.LearningProgressResponse.PackageProgress>>(user.LearningProgress ?? string.Empty),
-            learningProgressTimestamp = user.LearningProgressTimestamp
+            learningProgressTimestamp = (long)user.LearningProgressTimestamp
         };
     }
 
@@ -477,7 +477,7 @@ public static class ResponseCaching
         return new Requests.Remote.RepetitionVocabularyByFeatureResponse
         {
             repetitionVocabulary = Utils.Json.DeserializeFromString<Requests.Remote.RepetitionVocabularyByFeatureResponse.RepetitionVocabulary>(user.RepetitionVocabularyByFeature ?? string.Empty),
-            repetitionVocabularyTimestamp = user.RepetitionVocabularyByFeatureTimestamp
+            repetitionVocabularyTimestamp = (long)user.RepetitionVocabularyByFeatureTimestamp
         };
     }
 }

@@ -1,7 +1,7 @@
 using System.Collections;
 
 using Dramevio.Common.DataManagment;
-using Dramevio.Common.DataManagment.DataLoadingController;
+using static Dramevio.Common.DataManagment.DataLoadingController;
 using Dramevio.Common.Localization;
 using Dramevio.Common.Requests.Core;
 

@@ -183,7 +183,7 @@ namespace Dramevio.Hospitality.DataManagment
             var res = AppResourcesManager.GetResourceDescriptor(previewsToLoad[i].key);
             var p = previewsToLoad[i].receiver = new ResourceReceiver(res);
             var key = previewsToLoad[i].key;
-            p.OnReceive += (bool isLoaded, string e, Common.Requests.Core.DataErrorType et) =>
+            p.OnReceive += (bool isLoaded, string e, Dramevio.Common.Requests.Core.DataErrorType et) =>
             {
                 OnPreviewReceived(isLoaded, key, e);
             };

@@ -40,7 +40,7 @@ namespace Dramevio.Common.DataManagment.Receivers
         {
             // Expects the path to start with RESP; shorter paths throw.
             string localPath = path.Substring(RESP.Length);
-            var resource = Resources.Load(localPath, typeof(Object));
+            var resource = UnityEngine.Resources.Load(localPath, typeof(Object));
 
             if (resource)
             {

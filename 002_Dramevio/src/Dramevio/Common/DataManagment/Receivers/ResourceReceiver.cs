@@ -178,7 +178,7 @@ namespace Dramevio.Common.DataManagment.Receivers
             if (_request.IsStreaming)
             {
                 var resourceDb = CreateResourceRecord(-1);
-                LocalDbManager.AddOrUpdateResource(resourceDb);
+                LocalDbManager.AddOrUpdateResource(new[] { resourceDb });
             }
             FireOnReceive(false, _request.Error);
         }
@@ -294,7 +294,7 @@ namespace Dramevio.Common.DataManagment.Receivers
             if (_descriptor.type!=ResourceType.Unsupported)
                 GenerateNewFile(res != null ? res.Path : string.Empty, resourceDb.Path, data);
 
-            LocalDbManager.AddOrUpdateResource(resourceDb);
+            LocalDbManager.AddOrUpdateResource(new[] { resourceDb });
         }
 
         private string GetAppropriateAssetName(string name, AssetBundle bundle)
@@ -347,7 +347,7 @@ namespace Dramevio.Common.DataManagment.Receivers
 
         private void ReceiveLocalResource()
         {
-            UnityEngine.Object asset = Resources.Load(_descriptor.path);
+            UnityEngine.Object asset = UnityEngine.Resources.Load(_descriptor.path);
             _resource = Resource.CreateResource(_resourceName, asset);
             Debug.Log(string.Format("Loaded asset at path {0} is {1}", _descriptor.path, asset));
             FireOnReceive(true, string.Empty);

@@ -2,8 +2,7 @@ using System;
 using Dramevio.Common.Requests.Core;
 using Dramevio.Common.Requests.Dashboard;
 using Dramevio.Common.Requests.States;
-using Dramevio.Core.AppSettings;
-using Dramevio.Core.AppSettings.Hospitality;
+using Dramevio.Core;
 
 namespace Dramevio.Common.DataManagment.Receivers
 {

@@ -74,7 +74,7 @@ namespace Dramevio.Common.DataManagment.Receivers
         {
             var resourceDb = CreateResourceRecord(_descriptor.subversion);
             resourceDb.Path = FileCachePath;
-            LocalDbManager.AddOrUpdateResource(resourceDb);
+            LocalDbManager.AddOrUpdateResource(new[] { resourceDb });
         }
 
         public string FileCachePath

@@ -62,7 +62,7 @@ namespace Dramevio.Common.Requests.Remote
             }
             
             // A host already sent cannot take new args, so a separate unshared host is returned.
-            if(_current.State != RequestStates.NotSent)
+            if(_current.State != RequestState.Idle)
             {
                 Debug.LogWarning("Invalid sync request setup! Unable to merge sync requests!");
                 return new SyncRequestHost(apiHost, userId, spid, apiVersion, cloudAppVersion, requests);

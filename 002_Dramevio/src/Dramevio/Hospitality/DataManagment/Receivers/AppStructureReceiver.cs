@@ -5,7 +5,7 @@ using Dramevio.Common.Caching;
 using Dramevio.Common.DataManagment.Receivers;
 using Dramevio.Common.Requests.Core;
 using Dramevio.Common.Requests.Remote;
-using Dramevio.Core.AppSettings;
+using Dramevio.Core;
 using Dramevio.Hospitality.Lessons;
 using Dramevio.LessonsStructure;
 using UnityEngine;

@@ -1,7 +1,7 @@
 using Dramevio.Common.AppResourcesEditor.Model;
 using Dramevio.Common.DataManagment;
 using Dramevio.Common.DataManagment.Receivers;
-using Dramevio.Core.AppSettings;
+using Dramevio.Core;
 
 namespace Dramevio.Hospitality.DataManagment.Receivers
 {
@@ -64,7 +64,7 @@ namespace Dramevio.Hospitality.DataManagment.Receivers
 			if (manifest.version != AppSettings.Instance.UserSettings.ContentVersion(AppSettings.Instance.Features[0].FeatureId))
 			{
 				DataLoadingController.StopAll();
-				App.ClearCache(forced : true);
+				App.ClearCache(withReloadScene: true);
 				return;
 			}
 
