@@ -97,6 +97,11 @@ namespace Dramevio.Common.DataManagment.Receivers
         {
             if (_state == State.Completed)
                 return;
+            if (result == null)
+            {
+                OnSpidInfoFailed(_spidInfoSingapore, null);
+                return;
+            }
             _state = State.Completed;
             _spidInfoSingapore.Abort();
             _spidInfoChinese.Abort();

@@ -325,6 +325,7 @@ namespace Dramevio.Common.Requests.Resources
 					Error = new DataError(DataErrorType.ServerResponseError, "Resource consistency broken! Reloading!\n" + RequestUrl);
 					Debug.Log(Error);
 					RequestImpl.Abort();
+					State = RequestState.Idle;
 					ETag = newEtag;
 					ClearTempCache();
 					_downloadOffset = 0;
