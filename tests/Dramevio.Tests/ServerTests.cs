@@ -47,6 +47,7 @@ namespace Dramevio.Tests
         public override void Dispose()
         {
             HttpClient.DefaultProxy = _proxy;
+            AppSettings.Instance.AuthSettings.UserID = "";
             StopServer();
             base.Dispose();
         }
