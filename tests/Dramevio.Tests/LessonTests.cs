@@ -3,9 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Dramevio.Common.Localization;
+using Dramevio.Common.Requests.Remote;
 using Dramevio.Common.Resources;
 using Dramevio.Common.Tasks;
 using Dramevio.Common.Utils;
+using Dramevio.Core;
 using Dramevio.GameEntity;
 using Dramevio.GameEntity.Core;
 using Dramevio.GameEntity.Properties;
@@ -160,6 +162,26 @@ namespace Dramevio.Tests
             Assert.Same(clip, new AudioResourceVar { resourceKey = "clip" }.Value);
             Assert.Equal("{}", new ResourceVar("quiz").Resource.DataAsString);
             Assert.Equal("Hello", new LocalizedStringVar { resourceKey = "hello" }.Value);
+        }
+
+        [Fact]
+        public void ReportsAreKeptPerUserAndTwoOfOnePackageMakeItsTemporaryProgress()
+        {
+            AppSettings.Instance.AuthSettings.UserID = "u1";
+            LessonManager.ClearReports("u1");
+            LessonManager.RegisterReport(new LessonResultRequest.LessonReportData { packageid = "101", lessonid = "1", score = 50, points = 5 });
+            LessonManager.RegisterReport(new LessonResultRequest.LessonReportData { packageid = "101", lessonid = "1", score = 80, points = 8 });
+            Assert.Contains("\"dblessonid\"", PlayerPrefs.GetString("u1"));
+
+            var temporary = LessonManager.GenerateTemporaryProgress();
+            Assert.Equal(13, temporary.learningProgress["101"].points);
+            Assert.Equal(80, temporary.learningProgress["101"].lessonsNorm["1"].maxScore);
+
+            var saved = new LearningProgressResponse { learningProgress = new Dictionary<string, LearningProgressResponse.PackageProgress>() };
+            saved.learningProgress["201"] = new LearningProgressResponse.PackageProgress { points = 3 };
+            LessonManager.UpdateProgress(saved, temporary);
+            Assert.Equal(new[] { "101", "201" }, saved.learningProgress.Keys.OrderBy(k => k));
+            Assert.Equal(80, saved.learningProgress["101"].lessonsNorm["1"].maxScore);
         }
     }
 }

@@ -109,8 +109,7 @@ namespace Dramevio.Hospitality.Lessons
             
             foreach (var report in Reports)
             {
-                // Each report becomes a package holding one lesson, and the report's score is used
-                // as that lesson's maxScore.
+                // A report's score is used as its lesson's maxScore.
                 LearningProgressResponse.PackageProgress packageProgress;
                 if (!progress.learningProgress.TryGetValue(report.packageid, out packageProgress))
                 {
