@@ -1,11 +1,12 @@
 // Stand-in for NGUI's UIInput and UIPopupList: a text field (typed value, default text, change and submit
-// lists) and a choice among string items.
+// lists, the one field that has the keyboard focus) and a choice among string items.
 using System.Collections.Generic;
 using UnityEngine;
 
 public class UIInput : MonoBehaviour
 {
     public static UIInput current;
+    public static UIInput selection;
 
     public List<EventDelegate> onSubmit = new List<EventDelegate>();
     public List<EventDelegate> onChange = new List<EventDelegate>();
@@ -32,6 +33,17 @@ public class UIInput : MonoBehaviour
             current = this;
             EventDelegate.Execute(onChange);
             current = null;
+        }
+    }
+
+    /// <summary>Whether this field has the keyboard focus; one field at most has it.</summary>
+    public bool isSelected
+    {
+        get { return selection == this; }
+        set
+        {
+            if (value) selection = this;
+            else if (selection == this) selection = null;
         }
     }
 
