@@ -304,7 +304,7 @@ public class AppDataProvider
     /// third call starts at offset 2/28 and, for weight 1, ends at 3/28.
     /// </summary>
     public IEnumerator Load(List<IReceiver> receivers, float progressValue, DataLoadingType loadingType,
-        Action<bool> callback, bool showSpeed = false)
+        Action<bool> callback, bool showSpeed = false, bool showErrors = true)
     {
         // Speed is shown only when DLC is in use and at least one resource is not cached yet.
         bool isDownloadNeeded = AppSettings.Instance.USE_DLC && receivers.Any(rec => rec is ResourceReceiver && !((ResourceReceiver) rec).IsCached);
@@ -316,7 +316,8 @@ public class AppDataProvider
         // step's share and records this step's share for the next call.
         UpdateDownloadingOffset(progressValue);
         // Kept in a field so the cancel button can interrupt whichever step is running.
-        _currentDataLoadingController = new DataLoadingController(receivers, ErrorHandlerAdapter.Instance,
+        // Without an error handler the controller gives up on the first error, so no box is shown.
+        _currentDataLoadingController = new DataLoadingController(receivers, showErrors ? ErrorHandlerAdapter.Instance : null,
             (progress) =>
             {
                 SystemUIScene.DownloadBar.Progress = progress*progressValue + _currentDownloadOffset;

@@ -15,7 +15,7 @@ using Dramevio.Common.Requests.Remote;
 using Dramevio.Common.Resources;
 using Dramevio.Core;
 using Dramevio.Core.Audio;
-using Dramevio.Hospitality.Common.VideoServices.VideoDataResponse;
+using static Dramevio.Hospitality.Common.VideoServices.VideoDataResponse;
 using Dramevio.Hospitality.DataManagment;
 using Dramevio.Hospitality.DataManagment.Receivers;
 using Dramevio.Hospitality.Lessons;
@@ -99,7 +99,7 @@ public class AppLobbyScene : HKAppScene
 		{
 			OnLobbyNavigation();
 		};
-		_lobbyUI.HudWidget.Refresh(showGallery: true);
+		_lobbyUI.HudWidget.Refresh(isFull: true);
 		UnitySingleton<ResourceManager>.Instance.UpdateAllBindings();
 		DataProvider.EndLoadingProgress();
 	}
@@ -107,7 +107,7 @@ public class AppLobbyScene : HKAppScene
 	private void OnLobbyNavigation()
 	{
 		_lobbyUI.HudWidget.IsGalleryAvailable = ((_lobbyUI.NavigationWidget.currentCategory == "1167") ? true : false);
-		_lobbyUI.HudWidget.Refresh(showGallery: false);
+		_lobbyUI.HudWidget.Refresh(isFull: false);
 	}
 
 	public override IEnumerator OnNavigatedTo(NavigationContext context)
@@ -616,7 +616,7 @@ public class AppLobbyScene : HKAppScene
 		bool isSuccess = true;
 		yield return UnitySingleton<CoroutinesManager>.Instance.StartCoroutine(DataProvider.Load(new List<IReceiver>
 		{
-			new LocalizationReceiver(AppSettings.Instance.UserSettings.Language.ToString(), forceReload: false, base.GetStringsDependencies.ToArray())
+			new LocalizationReceiver(AppSettings.Instance.UserSettings.Language.ToString(), isAdditive: false, base.GetStringsDependencies.ToArray())
 		}, 1f, DataLoadingType.Retry, delegate(bool success)
 		{
 			isSuccess = success;
@@ -763,9 +763,9 @@ public class AppLobbyScene : HKAppScene
 	private IEnumerator DownloadPackage(MenuPackageViewController packageController)
 	{
 		bool canceled = false;
-		yield return StartCoroutine(SystemUIScene.Instance.ShowSplashScreen(showProgress: false));
+		yield return StartCoroutine(SystemUIScene.Instance.ShowSplashScreen(instant: false));
 		base.IsDataLoading = true;
-		DataProvider.BeginLoadingProgress(showInWindow: true, delegate
+		DataProvider.BeginLoadingProgress(cancelable: true, delegate
 		{
 			canceled = true;
 		});
@@ -778,7 +778,7 @@ public class AppLobbyScene : HKAppScene
 		{
 			receivers.Add(new LessonBehaviourReceiver(this, lesson.Id));
 		}
-		yield return UnitySingleton<CoroutinesManager>.Instance.StartCoroutine(DataProvider.Load(receivers, 0.1f, DataLoadingType.RetryCancel, null, showProgress: true));
+		yield return UnitySingleton<CoroutinesManager>.Instance.StartCoroutine(DataProvider.Load(receivers, 0.1f, DataLoadingType.RetryCancel, null, showSpeed: true));
 		if (canceled)
 		{
 			DataProvider.EndLoadingProgress();
@@ -800,10 +800,10 @@ public class AppLobbyScene : HKAppScene
 			Debug.Log("Loading Lesson" + lesson2.lessonId.ToString("000") + " localization");
 			List<IReceiver> strings = new List<IReceiver>
 			{
-				new LocalizationReceiver(AppSettings.Instance.UserSettings.Language.ToString(), forceReload: false, lessonBehaviour.GetStringsDependencies.ToArray())
+				new LocalizationReceiver(AppSettings.Instance.UserSettings.Language.ToString(), isAdditive: true, lessonBehaviour.GetStringsDependencies.ToArray())
 			};
 			UnityEngine.Object.Destroy(lessonBehaviour.gameObject);
-			yield return UnitySingleton<CoroutinesManager>.Instance.StartCoroutine(DataProvider.Load(strings, 0.2f / (float)_loadedPackageLessons.Count, DataLoadingType.Retry, null, showProgress: true));
+			yield return UnitySingleton<CoroutinesManager>.Instance.StartCoroutine(DataProvider.Load(strings, 0.2f / (float)_loadedPackageLessons.Count, DataLoadingType.Retry, null, showSpeed: true));
 			if (canceled)
 			{
 				UnitySingleton<LocalizationManager>.Instance.UpdateCurrentSet(AppSettings.Instance.UserSettings.Language.ToString(), loadedDictionaries);
@@ -820,7 +820,7 @@ public class AppLobbyScene : HKAppScene
 		for (int i = 0; i < packsCount; i++)
 		{
 			List<IReceiver> receiversPack = receivers.GetRange(i * _PACKAGE_LOADING_RESOURCES_COUNT, Mathf.Min(_PACKAGE_LOADING_RESOURCES_COUNT, receivers.Count - i * _PACKAGE_LOADING_RESOURCES_COUNT));
-			yield return UnitySingleton<CoroutinesManager>.Instance.StartCoroutine(DataProvider.Load(receiversPack, 0.7f / (float)packsCount, DataLoadingType.Retry, null, showProgress: true));
+			yield return UnitySingleton<CoroutinesManager>.Instance.StartCoroutine(DataProvider.Load(receiversPack, 0.7f / (float)packsCount, DataLoadingType.Retry, null, showSpeed: true));
 			if (canceled)
 			{
 				UnitySingleton<ResourceManager>.Instance.UnregisterAll();

@@ -1,4 +1,4 @@
-using SystemUIScene;
+using static SystemUIScene;
 using UnityEngine;
 
 namespace Dramevio.UI.Dashboard

@@ -64,7 +64,7 @@ namespace Dramevio.UI.Widgets
             base.Show();
         }
 
-        public void Show(string titleText, string okBtnText, Action okCallback)
+        public void Show(string titleText, string okBtnText, Action okCallback = null)
         {
             TtlText = titleText;
             OkText = okBtnText;
@@ -74,7 +74,7 @@ namespace Dramevio.UI.Widgets
             Show();
         }
 
-        public void Show(string titleText, string okBtnText, Action okCallback, string canelBtnText, Action canelCallback)
+        public void Show(string titleText, string okBtnText, Action okCallback, string canelBtnText, Action canelCallback = null)
         {
             TtlText = titleText;
             OkText = okBtnText;
@@ -90,7 +90,7 @@ namespace Dramevio.UI.Widgets
         /// <summary>
         /// Yields once per frame until either button's wrapper or Hide clears Active.
         /// </summary>
-        public IEnumerator CShow(string titleText, string okBtnText, Action okCallback)
+        public IEnumerator CShow(string titleText, string okBtnText, Action okCallback = null)
         {
             Show(titleText, okBtnText, () =>
                                             {
@@ -106,7 +106,7 @@ namespace Dramevio.UI.Widgets
             }
         }
 
-        public IEnumerator CShow(string titleText, string okBtnText, Action okCallback, string canelBtnText, Action canelCallback)
+        public IEnumerator CShow(string titleText, string okBtnText, Action okCallback, string canelBtnText, Action canelCallback = null)
         {
             Show(titleText, okBtnText, () =>
                                             {

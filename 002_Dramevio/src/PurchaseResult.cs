@@ -1,0 +1,8 @@
+/// <summary>
+/// How a store purchase ended.
+/// </summary>
+public enum PurchaseResult
+{
+    Success,
+    Failed
+}

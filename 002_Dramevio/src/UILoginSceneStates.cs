@@ -1,0 +1,10 @@
+/// <summary>
+/// The steps of the login screen. Idle shows nothing.
+/// </summary>
+public enum UILoginSceneStates
+{
+    Idle,
+    Welcome,
+    Login,
+    ResetPassword
+}
