@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Dramevio.Hospitality.Common.VideoServices;
 using Dramevio.LessonsStructure.Model;
 using Dramevio.UI;
 using Dramevio.UI.Dashboard;
 using Dramevio.UI.Widgets;
+using Game.Scenario.Tasks;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using VideoPlayer;
@@ -199,16 +202,23 @@ namespace Dramevio.Tests
         }
 
         [Fact]
-        public void VideoPlayerReportsThatTheVideoCompleted()
+        public void VideoTaskPlaysTheCachedVideoAndFinishesWhenThePlayerCompletes()
         {
-            var states = new List<PlaybackState>();
-            VideoPlayerNative.PlaybackStateChange record = state => states.Add(state);
-            VideoPlayerNative.Instance.OnPlaybackStateChanged += record;
+            var cached = Path.Combine(DataPath, "beds.mp4");
+            File.WriteAllBytes(cached, new byte[16]);
+            var task = new VideoPlayMinigame
+            {
+                videoKey = "beds",
+                video = new VideoDataResponse.VideoData { url = "/beds.mp4", CacheUrl = cached },
+                subtitles = new SubtitlesModel { subs = new SubtitleModel[0] }
+            };
+            var finished = new List<bool>();
+            task.OnVideoPlayFinished += (sender, isSuccess) => finished.Add(isSuccess);
 
-            VideoPlayerNative.Instance.Play("https://video.example/Housekeeping/low/beds.mp4", new SubtitlesModel { subs = new SubtitleModel[0] });
-            VideoPlayerNative.Instance.OnPlaybackStateChanged -= record;
+            task.Execute();
 
-            Assert.Equal(new[] { PlaybackState.PLAYING, PlaybackState.COMPLETE }, states);
+            Assert.Equal(new[] { true }, finished);
+            Assert.False(task.IsRunning);
         }
 
         /// <summary>
