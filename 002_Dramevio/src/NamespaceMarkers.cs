@@ -44,3 +44,13 @@ namespace Dramevio.Common.Requests.States
 {
     internal static class NamespaceMarker { }
 }
+
+namespace Dramevio.Core.Db
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Dramevio.Hospitality.Common.Responses
+{
+    internal static class NamespaceMarker { }
+}
