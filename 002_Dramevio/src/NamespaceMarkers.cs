@@ -54,3 +54,103 @@ namespace Dramevio.Hospitality.Common.Responses
 {
     internal static class NamespaceMarker { }
 }
+
+namespace Dramevio.Core.AppStrings
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Dramevio.Hospitality.Lessons.Modules
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Dramevio.Hospitality.Lessons.Resources
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace HKData
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace SystemShared
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Dramevio.Core.DI
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Dramevio.Core.DI.Resolving
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace SystemUI
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Dramevio.Common.IOC
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Dramevio.Common.Media
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Dramevio.Configs
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Dramevio.Configs.Global
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Dramevio.Content.Core
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Dramevio.Content.Video
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Dramevio.UI.Popups
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Dramevio.UI.Popups.ShareAppWithFriend
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Dramevio.UI.Screens
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Dramevio.UI.SceneController
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Dramevio.ViewControllers.ListViewController.Controllers
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Dramevio.ViewControllers.ListViewController.ViewModels
+{
+    internal static class NamespaceMarker { }
+}
