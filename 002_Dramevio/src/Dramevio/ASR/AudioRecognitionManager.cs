@@ -255,7 +255,7 @@ namespace Dramevio.ASR
         }
 
         /// <summary>
-        /// Replaces the first [..] block, whose space-separated items look like "a,b", with the
+        /// Replaces each [..] block, whose space-separated items look like "a,b", with the
         /// part after each comma. "[x,hi y,there]" becomes "hi there". An item without a comma
         /// throws IndexOutOfRangeException.
         /// </summary>
@@ -282,7 +282,7 @@ namespace Dramevio.ASR
                 resolvedText += phonemes[i].Split(',')[1];
             }
             
-            return grammar.Replace("["+bracketedText+"]", resolvedText);
+            return FormatAsPhonemes(grammar.Replace("["+bracketedText+"]", resolvedText));
         }
         
         private static string GetBracketedText(string grammar)
@@ -307,7 +307,7 @@ namespace Dramevio.ASR
         {
             QasarSocketHandler.Instance.Stop();
             
-            if (!_audioSrc.clip)
+            if (_audioSrc.clip)
             {
                 _audioSrc.Stop();
             }

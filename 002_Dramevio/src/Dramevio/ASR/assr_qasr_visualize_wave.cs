@@ -177,8 +177,16 @@ namespace Dramevio.ASR
                     tempSocket.SendTimeout = socketTimeoutMs;
                     tempSocket.ReceiveTimeout = socketTimeoutMs;
 
-                    // Connect to the remote endpoint.
-                    tempSocket.Connect(ipEndPoint);
+                    // Connect to the remote endpoint; one that refuses leaves the next address to try.
+                    try
+                    {
+                        tempSocket.Connect(ipEndPoint);
+                    }
+                    catch (SocketException)
+                    {
+                        tempSocket.Close();
+                        continue;
+                    }
                     if (tempSocket.Connected)
                     {
                         Debug.Log("<color=cyan>Connected at " + ipEndPoint.Address + "</color>");
