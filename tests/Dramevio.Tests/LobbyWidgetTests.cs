@@ -225,7 +225,7 @@ namespace Dramevio.Tests
         /// The system overlay as the program loads it, with the box's labels placed as in its prefab:
         /// the cancel label two levels under the cancel button.
         /// </summary>
-        private static AppMessageBoxWidget SystemMessageBox()
+        internal static AppMessageBoxWidget SystemMessageBox()
         {
             SceneManager.RegisterScene("UI-System", typeof(SystemUIScene));
             CoroutinesManager.Async(SystemUIScene.CreateInstance());

@@ -52,10 +52,10 @@ namespace Dramevio.Tests
             }
         }
 
-        /// <summary>A second of a 440 Hz tone at half scale, 16-bit mono at 8 kHz.</summary>
-        private string Tone()
+        /// <summary>A second of a 440 Hz tone of the given amplitude, 16-bit mono at 8 kHz.</summary>
+        internal static string Tone(string folder, short amplitude)
         {
-            var path = Path.Combine(DataPath, "tone.wav");
+            var path = Path.Combine(folder, "tone.wav");
             using (var w = new BinaryWriter(File.Create(path)))
             {
                 w.Write("RIFF".ToCharArray());
@@ -70,7 +70,7 @@ namespace Dramevio.Tests
                 w.Write((short)16);
                 w.Write("data".ToCharArray());
                 w.Write(16000);
-                for (int i = 0; i < 8000; i++) w.Write((short)(16384 * Math.Sin(2 * Math.PI * 440 * i / 8000)));
+                for (int i = 0; i < 8000; i++) w.Write((short)(amplitude * Math.Sin(2 * Math.PI * 440 * i / 8000)));
             }
             return path;
         }
@@ -78,7 +78,7 @@ namespace Dramevio.Tests
         [Fact]
         public void ASpokenPhraseComesBackScoredHighForTheWholeAndEachWord()
         {
-            Microphone.InputFile = Tone();
+            Microphone.InputFile = Tone(DataPath, 16384);
 
             Say("127.0.0.1:" + _server.SpeechPort, "Good morning, sir!");
 
