@@ -92,9 +92,9 @@ public class GameController : UnitySingleton<GameController>
     {
         Action onYesAction = () =>
         {
-            // Only aborts when the lesson has a focus, which the shown code treats as a scenario
-            // still running; navigation happens either way.
-            if (CurrentLesson.Focus != null)
+            // Only aborts a lesson that is still running with a focus (a finished lesson is
+            // cleared); navigation happens either way.
+            if (CurrentLesson != null && CurrentLesson.Focus != null)
             {
                 CurrentLesson.AbortScenario();
             }

@@ -27,10 +27,11 @@ namespace Dramevio.GameEntity.Properties
             get { return _currentFill; }
             set
             {
-                // Out of range values are clamped and stored, but the liquid scale is not updated.
+                // Out of range values are stored without updating the liquid scale: below 0 as 0,
+                // above 1 as they are, an over-full glass whose excess has spilled.
                 if (value > 1.0f || value < 0.0f)
 				{
-                    _currentFill = Mathf.Clamp01(value);
+                    _currentFill = Mathf.Max(0f, value);
 					return;
 				}
 				var scale = _liquid.transform.localScale;

@@ -122,9 +122,17 @@ namespace Dramevio.Hospitality.Lessons
             }
         }
 
-        public abstract void OnDebugFinishRight();
+        /// <summary>
+        /// Debug console shortcuts that end the minigame with a right or a wrong answer; a minigame
+        /// without them ignores the call.
+        /// </summary>
+        public virtual void OnDebugFinishRight()
+        {
+        }
 
-        public abstract void OnDebugFinishWrong();
+        public virtual void OnDebugFinishWrong()
+        {
+        }
 
         protected virtual void OnMinigameInit()
         {
