@@ -19,7 +19,7 @@ namespace Dramevio.Tests
 {
     /// <summary>
     /// The 3D and gesture minigames, each run by a lesson over scene objects made here, with the game's
-    /// overlay loaded and a main camera looking down on the floor (y = 0) from 10 units up.
+    /// overlay loaded and a main camera looking down on the floor (y = 0) from 5 units up.
     /// </summary>
     public class MinigameTests : World
     {
@@ -29,7 +29,7 @@ namespace Dramevio.Tests
         public MinigameTests()
         {
             var eye = new GameObject("camera") { tag = "MainCamera" };
-            eye.transform.position = new Vector3(0, 10, 0);
+            eye.transform.position = new Vector3(0, 5, 0);
             eye.transform.rotation = Quaternion.Euler(90, 0, 0);
             _camera = eye.AddComponent<Camera>();
             Prefab.Make<HKGameUIManager>(m => Prefab.Get<UICamera>(m, "_uiCamera").gameObject.AddComponent<Camera>());
@@ -293,6 +293,129 @@ namespace Dramevio.Tests
             Complete();
 
             Assert.Equal(1f, ((SubstateProperty)curtains._rightCurtainSubstateVar.Property).RelativeValue);
+            Assert.Equal(score, lesson.CurrentScore);
+        }
+    
+        [Theory]
+        [InlineData(17, 10)]
+        [InlineData(15, 7)]
+        [InlineData(25, 0)]
+        public void PourScoresTheFillNearTheRightValueAndNothingForASpill(int tiltedFrames, int score)
+        {
+            var glass = Thing("glass", new Vector3(0, 0.5f, -2), new Vector3(0.5f, 1, 0.5f), typeof(FillProperty)).GetProperty<FillProperty>();
+            Prefab.Set(glass, "_liquid", new GameObject("liquid").AddComponent<LiquidShape>());
+            Prefab.Set(glass, "_liquidRenderer", new GameObject("liquid-renderer").AddComponent<Renderer>());
+            Prefab.Set(glass, "_spill", new GameObject("spill").transform);
+            Prefab.Set(glass, "_spillRenderer", new GameObject("spill-renderer").AddComponent<Renderer>());
+            Thing("bottle", new Vector3(0, 0.5f, 0), new Vector3(0.8f, 1, 0.8f), typeof(DragProperty), typeof(PourProperty));
+            var pour = new PourMinigame
+            {
+                maxScore = 10, Glass = Var<GameObjectSceneVar>("glass"), Bottle = Var<GameObjectSceneVar>("bottle"), PourState = "pour",
+                RightValue = 0.9f, MaxValue = 10, LiquidSpeed = 0.5f, MaxSpillScale = 1, MinSpillScale = 0.2f,
+                PourWidgetPosition = Point("gauge", new Vector3(1, 1, -2))
+            };
+            var lesson = Lesson(pour);
+
+            // Dragging up by 0.3 of the screen's height tilts the bottle fully; held there it pours 0.05 a frame.
+            Drag(Position("bottle"), Enumerable.Repeat(Position("bottle") + new Vector3(0.3f, 0, 2), tiltedFrames).ToArray());
+            // Let go, the bottle tilts back by 0.01 a frame, pouring on the way (0.025 in all at 1000 frames a second).
+            Frames(110, 0.001f);
+            Complete(21);
+
+            Assert.Equal(score, lesson.CurrentScore);
+            Assert.Equal(score == 0, glass.CurrentSpill > 0f);
+        }
+
+        [Theory]
+        [InlineData("cup", 10)]
+        [InlineData("cup knife", 5)]
+        [InlineData("knife cup", 0)]
+        public void PlaceGivesAShareForEachItemRightlyPlacedInItsOrderOrRightlyLeftHome(string placed, int score)
+        {
+            Thing("table", Vector3.zero, new Vector3(10, 0.1f, 10), typeof(SurfaceProperty));
+            Thing("place-object-target", new Vector3(0, -5, 0), Vector3.zero);
+            Thing("cup", new Vector3(-2, 0.25f, -2), new Vector3(0.8f, 0.4f, 0.8f), typeof(DragProperty));
+            Thing("knife", new Vector3(2, 0.25f, -2), new Vector3(0.8f, 0.4f, 0.8f), typeof(DragProperty));
+            var tray = new PlaceMinigame.PlacePoint { PointPosition = Point("tray", new Vector3(0, 0.05f, 2)) };
+            tray.RightCombination.Add(new PlaceMinigame.PlacePoint.RightItemsCombination { RightItems = { Var<GameObjectSceneVar>("cup") } });
+            var place = new PlaceMinigame
+            {
+                maxScore = 10, WrongItems = new List<GameObjectSceneVar> { Var<GameObjectSceneVar>("knife") },
+                Points = new List<PlaceMinigame.PlacePoint> { tray }, DragBoundries = new List<SurfaceVar> { Var<SurfaceVar>("table") }
+            };
+            var lesson = Lesson(place);
+
+            var items = placed.Split(' ');
+            for (int i = 0; i < items.Length; i++)
+                Drag(Position(items[i]), new Vector3(0.6f * i, 0.05f, 2));
+            Complete(21);
+
+            Assert.Equal(new Vector3(0, 0.05f, 2), Position(items[0]));
+            Assert.Equal(score, lesson.CurrentScore);
+        }
+
+        /// <summary>A patch of dirt lying on the floor, on the layer the spraying and wiping rays look for.</summary>
+        private static void Dirt()
+        {
+            var patch = new GameObject("patch");
+            patch.SetActive(false);
+            patch.transform.position = new Vector3(1, 0.06f, 1);
+            patch.layer = LayerMask.NameToLayer("WipeLayer");
+            var box = patch.AddComponent<BoxCollider>();
+            box.size = new Vector3(1, 0.02f, 1);
+            var dirt = patch.AddComponent<DirtyController>();
+            dirt.dirtyCollider = box;
+            patch.SetActive(true);
+            Thing("dirt", Vector3.zero, Vector3.zero, typeof(WipeProperty)).GetProperty<WipeProperty>().dirtyControllers.Add(dirt);
+            Thing("floor", Vector3.zero, new Vector3(6, 0.1f, 6), typeof(SurfaceProperty));
+            Thing("tool", new Vector3(-2, 0.5f, -2), new Vector3(0.8f, 1, 0.8f), typeof(DragProperty));
+        }
+
+        private static Vector3 Over(float x)
+        {
+            return new Vector3(x, 0.05f, 1);
+        }
+
+        [Theory]
+        [InlineData(5, 5)]
+        [InlineData(15, 10)]
+        public void SprayScoresTheShareOfTheDirtItsSpraysCleared(int dragEvents, int score)
+        {
+            Dirt();
+            var spray = new SprayMinigame
+            {
+                maxScore = 10, spraysCount = 2, toolVar = Var<GameObjectSceneVar>("tool"), toolDist = 0.5f,
+                affectedObject = new TapMinigame.TappableObject.AffectedObject { Id = new GameObjectSceneVar() },
+                surfaceVars = new List<SurfaceVar> { Var<SurfaceVar>("floor") }, wipeableVars = { Var<WipeableVar>("dirt") }
+            };
+            var lesson = Lesson(spray);
+
+            // The tool sprays down at once, then once a second of dragging.
+            Drag(Position("tool"), Enumerable.Repeat(Over(1), dragEvents).ToArray());
+            Complete();
+
+            Assert.Equal(score, lesson.CurrentScore);
+        }
+
+        [Theory]
+        [InlineData(MinigameMode.Training, 1, 6)]
+        [InlineData(MinigameMode.Practice, 2, 10)]
+        public void WipeScoresTheShareOfTheDirtWipedOffAndInPracticeOffersCompleteOnlyWhenClean(MinigameMode mode, int strokes, int score)
+        {
+            Dirt();
+            var wipe = new Wipe2Minigame
+            {
+                maxScore = 10, toolVar = Var<GameObjectSceneVar>("tool"), toolDist = 0.5f,
+                surfaceVars = { Var<SurfaceVar>("floor") }, wipeableVars = { Var<WipeableVar>("dirt") }
+            };
+            var lesson = Lesson(wipe, mode);
+
+            // A wipe takes off twice the squared length of the stroke over the squared size of the patch.
+            Drag(Position("tool"), Over(0.6f), Over(1.4f));
+            Assert.Equal(mode == MinigameMode.Training, _ui.completeButtonWidget.gameObject.activeSelf);
+            for (int i = 1; i < strokes; i++) Drag(Position("tool"), Over(i % 2 == 1 ? 0.6f : 1.4f));
+            Complete();
+
             Assert.Equal(score, lesson.CurrentScore);
         }
     }
