@@ -418,5 +418,31 @@ namespace Dramevio.Tests
 
             Assert.Equal(score, lesson.CurrentScore);
         }
+    
+        [Fact]
+        public void ExitConfirmedOnceTheLessonHasFinishedGoesBackWithNoLessonToAbort()
+        {
+            SceneManager.RegisterScene("UI-System", typeof(SystemUIScene));
+            CoroutinesManager.Async(SystemUIScene.CreateInstance());
+            Frames(2);
+            var box = SystemUIScene.AppMessageBox;
+            // The box's labels as its prefab places them: the cancel label two levels under the cancel button.
+            var cancelLabel = new GameObject("label").AddComponent<UILabel>();
+            cancelLabel.transform.parent = new GameObject("background").transform;
+            cancelLabel.transform.parent.parent = box.transform;
+            Prefab.Set(box, "_cnlTextLabel", cancelLabel);
+            Prefab.Set(box, "_ttlTextLabel", new GameObject("title").AddComponent<UILabel>());
+            Prefab.Set(box, "_okTextLabel", new GameObject("ok").AddComponent<UILabel>());
+            // A finished lesson is cleared from the controller, as if none had started.
+            CoroutinesManager.Async(GameController.Instance.Initialize(_ui));
+            Frames(1);
+
+            _ui.gameHUD.ExitBtnClick();
+            Assert.True(box.Active);
+            box.OkBtnClick();
+
+            Assert.False(box.Active);
+            Assert.Null(GameController.Instance.CurrentLesson);
+        }
     }
 }

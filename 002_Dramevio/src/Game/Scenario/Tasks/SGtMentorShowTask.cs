@@ -25,7 +25,7 @@ namespace Game.Scenario.Tasks
 
         public void Execute()
         {
-            NavigationService.Instance.GetLoadedScene<GameUIScene>().mentorWidget.Show(locStringVar.Value, (Action)null);
+            NavigationService.Instance.GetLoadedScene<GameUIScene>().mentorWidget.Show(locStringVar.Value, null);
         }
     }
 }
