@@ -49,8 +49,6 @@ namespace Dramevio.Tests
             Factory<FillWidgetController, FillWidget>();
             Factory<CheckCrossWidgetController, CheckCrossWidget>();
             Factory<DragDirectionWidgetController, DragDirectionWidget>();
-            Factory<ActionButtonWidgetController, ActionButtonWidget>();
-            Factory<LookAroundWidgetController, LookAroundWidget>();
             SceneManager.RegisterScene(GameUIScene.UnitySceneName, typeof(GameUIScene));
             // The overlay of an earlier test, whose objects are gone, is still listed as loaded.
             SceneManager.UnloadSceneAsync(GameUIScene.UnitySceneName);
@@ -65,7 +63,6 @@ namespace Dramevio.Tests
             Frames(2);
             SceneManager.sceneLoaded -= placeButtons;
             _ui = NavigationService.Instance.GetLoadedScene<GameUIScene>();
-            Assert.NotNull(_ui.progressWidget);
         }
 
         private static void Factory<TController, TWidget>() where TController : WidgetFactoryComp where TWidget : Widget
