@@ -157,7 +157,7 @@ public class OrderWidget : Widget
 
         Dramevio.UI.OrderDropArea area = surface.GetComponent<Dramevio.UI.OrderDropArea>();
 
-        if (area.aType == Dramevio.UI.OrderDropAreaType.Origin)
+        if (area.aType == Dramevio.UI.OrderDropAreaType.Original)
         {
             SetTaskToOrigin(task);
         }

@@ -12,4 +12,12 @@ namespace Dramevio.UI
     }
 
     public delegate void TrolleyItemClickEvent(string itemKey);
+
+    /// <summary>
+    /// Marks a drop surface of the order widget as its origin grid or its result grid.
+    /// </summary>
+    public class OrderDropArea : MonoBehaviour
+    {
+        public OrderDropAreaType aType;
+    }
 }
