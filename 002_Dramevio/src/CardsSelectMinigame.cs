@@ -66,7 +66,7 @@ public class CardsSelectMinigame : Minigame
 
 	public override void OnDebugFinishRight()
 	{
-		Score = 1;
+		Score = maxScore;
 		Stop();
 	}
 

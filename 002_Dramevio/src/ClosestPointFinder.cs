@@ -51,11 +51,10 @@ public static class ClosestPointFinder
 
             if (distance < shortestDistance)
             {
-                // Indexes triangles by the edge's loop index and not by its face, so the normal is
-                // taken from the triangle list at position i.
-                normal = CalcNormal(meshCollider.transform.TransformDirection(meshCollider.sharedMesh.normals[meshCollider.sharedMesh.triangles[i + 0]]),
-                    meshCollider.transform.TransformDirection(meshCollider.sharedMesh.normals[meshCollider.sharedMesh.triangles[i + 1]]),
-                    meshCollider.transform.TransformDirection(meshCollider.sharedMesh.normals[meshCollider.sharedMesh.triangles[i + 2]]));
+                // The normal comes from the vertex normals of the (border) face the edge belongs to.
+                normal = CalcNormal(meshCollider.transform.TransformDirection(meshCollider.sharedMesh.normals[meshCollider.sharedMesh.triangles[edges[i].faceIndex[0] * 3 + 0]]),
+                    meshCollider.transform.TransformDirection(meshCollider.sharedMesh.normals[meshCollider.sharedMesh.triangles[edges[i].faceIndex[0] * 3 + 1]]),
+                    meshCollider.transform.TransformDirection(meshCollider.sharedMesh.normals[meshCollider.sharedMesh.triangles[edges[i].faceIndex[0] * 3 + 2]]));
                 shortestDistance = distance;
                 bestHit = closestPointSegment;
             }

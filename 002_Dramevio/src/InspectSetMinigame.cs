@@ -379,11 +379,11 @@ public class InspectSetMinigame : Minigame
                 Destroy(item.Variant.gameObject);
             }
 
+            string newResKey = " (" + s.original.ObjectID + ")";
+            s.CurrentItem.name = s.CurrentItem.name.Replace("(Clone)", newResKey);
             // Renames the placed item to the original's ObjectID before it is registered as a
             // resource, so later lessons find it under the same ID.
             s.CurrentItem.name = s.original.ObjectID;
-            string newResKey = " (" + s.CurrentItem.name + ")";
-            s.CurrentItem.name = s.CurrentItem.name.Replace("(Clone)", newResKey);
 
             Resource placedRes = Resource.CreateResource(s.CurrentItem.name, s.CurrentItem.gameObject);
             ResourceManager.Instance.RegisterResource(placedRes);

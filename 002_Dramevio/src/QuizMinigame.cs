@@ -156,9 +156,8 @@ public class QuizMinigame : Dramevio.Hospitality.Lessons.Minigame
             {
                 questiondata.answers.Shuffle();
 
-                // After shuffling, the frozen answer is swapped back to its original index; index
-                // 0 is excluded by the "> 0" test.
-                if ((freezedIndex > 0) && (questiondata.answers[freezedIndex] != _quizData.questions[index].freezePosition))
+                // After shuffling, the frozen answer is swapped back to its original index.
+                if ((freezedIndex >= 0) && (questiondata.answers[freezedIndex] != _quizData.questions[index].freezePosition))
                 {
                     for (int i = 0; i < questiondata.answers.Length; i++)
                     {

@@ -91,6 +91,9 @@ public class SortItems3DMinigame : Minigame
             data.targetSurface.SurfaceProperty.enabled = true;
         }
 
+        // The timer of an earlier run (this or TiledSelection, which shares the key) is dropped here and not
+        // at stop, which comes from that timer's own tick while TimeKeeper walks its timers.
+        TimeKeeper.Instance.UnRegister("tiledSelection");
         _timer = TimeKeeper.Instance.Register<Timer>("tiledSelection");
         _timer.updateRate = 0.05f;
         _timer.OnTimeChanged += Timer_OnTimeChanged;

@@ -76,6 +76,9 @@ public class TiledSelectionMinigame : Minigame
         var tileInfo = CreateTile();
         _tileList.Add(tileInfo);
 
+        // The timer of an earlier run (this or SortItems3D, which shares the key) is dropped here and not
+        // at stop, which comes from that timer's own tick while TimeKeeper walks its timers.
+        TimeKeeper.Instance.UnRegister("tiledSelection");
         // The timer counts up from 0 to secondsForGame; penalties push its time forward, so wrong
         // answers shorten the remaining time.
         _timer = TimeKeeper.Instance.Register<Timer>("tiledSelection");

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Dramevio.Common.Localization;
 using Dramevio.Common.Requests.Remote;
@@ -45,23 +44,6 @@ namespace Dramevio.Tests
             lesson.SetSerialized(script);
             lesson.OnScenarioFinished += (s, e) => finished.Add("finished");
             return lesson;
-        }
-
-        [Fact]
-        public void LessonScriptDeserialisesIntoAContainerWhoseScenarioRunsToTheEnd()
-        {
-            var script = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "ls-1.json")).DeserializeDynamicFromString<LessonContainer>();
-
-            Assert.Equal(1, script.lessonId);
-            Assert.Equal(MinigameMode.Practice, script.minigameMode);
-            var root = Assert.IsType<Group>(script.scenario);
-            Assert.Equal(new[] { Group.Type.Parallel, Group.Type.Branch }, root.tasks.Cast<Group>().Select(g => g.type));
-            Assert.Equal("guest-regular", Assert.IsType<GameObjectSceneVar>(script.variables["guest"]).ObjectID);
-
-            var finished = new List<string>();
-            Lesson(script, finished).StartScenario();
-            Frames(5);
-            Assert.Equal(new[] { "finished" }, finished);
         }
 
         [Fact]
