@@ -58,7 +58,8 @@ namespace Dramevio.Tests
             Controller<ActionProgressWidgetController, ActionProgressWidget>();
             Controller<MiniGameLevelWidgetController, MiniGameLevelWidget>();
             Controller<CompleteButtonWidgetController, CompleteButtonWidget>();
-            // Loaded as the navigation service loads it, with the HUD as its prefab holds it: a button in the right grid.
+            // Started as the navigation service starts a loaded scene; the HUD holds what the scene gives it, a button in
+            // its right grid.
             var ui = Prefab.Make<GameUIScene>(s => Child<UISprite>(Prefab.Get<UIGrid>(s.gameHUD, "_gridRight").gameObject));
             Prefab.Get<List<ApplicationScene>>(NavigationService.Instance, "_loadedScenes").Add(ui);
             CoroutinesManager.Async(ui.OnStart());
@@ -90,12 +91,13 @@ namespace Dramevio.Tests
             return lesson;
         }
 
-        private static Camera MainCamera()
+        /// <summary>The lesson scene's camera, looking down on the floor.</summary>
+        private static void MainCamera()
         {
             var go = new GameObject("camera") { tag = "MainCamera" };
             go.transform.position = new Vector3(0, 10, 0);
             go.transform.rotation = Quaternion.Euler(90, 0, 0);
-            return go.AddComponent<Camera>();
+            go.AddComponent<Camera>();
         }
 
         private static void Tap(Component target)
@@ -176,7 +178,7 @@ namespace Dramevio.Tests
         {
             var script = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "ls-1.json")).DeserializeDynamicFromString<LessonContainer>();
             ResourceManager.Instance.RegisterResource(Resource.CreateResource("quiz-1", File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "quiz-1.json"))));
-            var ui = GameUI();
+            GameUI();
             var controller = QuizWidget();
             var finished = new List<string>();
             var lesson = Lesson(script);
@@ -431,7 +433,7 @@ namespace Dramevio.Tests
         }
 
         [Fact]
-        public void MonologueEndsASecondAfterItsClipWithoutAScore()
+        public void MonologueSpeaksItsClipThroughTheActorAndEndsASecondAfterItWithoutAScore()
         {
             var clip = AudioClip.Create("greeting", 200, 1, 100, false);
             ResourceManager.Instance.RegisterResource(Resource.CreateResource("greeting", clip));
@@ -439,6 +441,7 @@ namespace Dramevio.Tests
             var monologue = new MonologueMinigame { maxScore = 2, Actor = { ObjectID = "guest" }, audioVar = { resourceKey = "greeting" }, textVar = Text("") };
 
             Play(monologue);
+            Assert.Same(clip, salsa.audioClip);
             Frames(25);
             Assert.True(monologue.IsRunning);
             Frames(10);
