@@ -154,3 +154,73 @@ namespace Dramevio.ViewControllers.ListViewController.ViewModels
 {
     internal static class NamespaceMarker { }
 }
+
+namespace Dramevio.Common.Extensions
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Dramevio.Common.Singleton
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Dramevio.Quests
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Languages
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Dramevio.Stores
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Dramevio.Purchasing.DataModel
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Dramevio.SalsaBridge
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Dramevio.LoaderControl
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Dramevio.DataProviders
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace UI
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Dramevio.Common.EventSystems
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Dramevio.Hospitality.Boundaries
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Dramevio.Tutorial
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace UI.Scenes
+{
+    internal static class NamespaceMarker { }
+}
