@@ -91,7 +91,7 @@ public static class NGUITools
         if (go == null) return null;
         for (var t = go.transform; t != null; t = t.parent)
         {
-            var comp = t.gameObject.GetComponent<T>();
+            var comp = (T)t.gameObject.Existing(typeof(T));
             if (comp != null) return comp;
         }
         return null;

@@ -55,7 +55,7 @@ public class UIButtonColor : MonoBehaviour
     {
         mInitDone = true;
         if (tweenTarget == null) tweenTarget = gameObject;
-        var w = tweenTarget.GetComponent<UIWidget>();
+        var w = (UIWidget)tweenTarget.Existing(typeof(UIWidget));
         if (w != null) mDefaultColor = w.color;
     }
 
@@ -71,7 +71,7 @@ public class UIButtonColor : MonoBehaviour
     protected void UpdateColor(bool instant)
     {
         if (tweenTarget == null) return;
-        var w = tweenTarget.GetComponent<UIWidget>();
+        var w = (UIWidget)tweenTarget.Existing(typeof(UIWidget));
         if (w == null) return;
         switch (mState)
         {
@@ -111,7 +111,7 @@ public class UIButton : UIButtonColor
     protected override void OnInit()
     {
         base.OnInit();
-        mSprite = tweenTarget != null ? tweenTarget.GetComponent<UISprite>() : null;
+        mSprite = tweenTarget != null ? (UISprite)tweenTarget.Existing(typeof(UISprite)) : null;
         if (mSprite != null && string.IsNullOrEmpty(mNormalSprite)) mNormalSprite = mSprite.spriteName;
     }
 

@@ -51,7 +51,7 @@ public class UIDragDropItem : MonoBehaviour
 
     protected virtual void Start()
     {
-        mDragScrollView = GetComponent<UIDragScrollView>();
+        mDragScrollView = (UIDragScrollView)gameObject.Existing(typeof(UIDragScrollView));
     }
 
     protected virtual void OnDragStart()

@@ -80,7 +80,7 @@ public abstract class UIRect : MonoBehaviour
     private float Side(AnchorPoint anchor, bool horizontal)
     {
         var target = anchor.target;
-        var w = target.GetComponent<UIWidget>();
+        var w = (UIWidget)target.gameObject.Existing(typeof(UIWidget));
         var size = w != null ? new Vector2(w.width, w.height) : new Vector2(Screen.width, Screen.height);
         var min = target.TransformPoint(-size.x * 0.5f, -size.y * 0.5f, 0f);
         var max = target.TransformPoint(size.x * 0.5f, size.y * 0.5f, 0f);

@@ -87,6 +87,7 @@ namespace UnityEngine
             map[source.transform] = copy.transform;
             copy.tag = source.tag;
             copy.layer = source.layer;
+            copy.Blank = source.Blank;
             foreach (var c in source.Components.Where(c => !(c is Transform) && !c.Destroyed))
             {
                 var cc = (Component)Activator.CreateInstance(c.GetType(), true);

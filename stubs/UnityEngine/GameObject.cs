@@ -102,7 +102,7 @@ namespace UnityEngine
 
         public Component GetComponent(Type type)
         {
-            return Components.FirstOrDefault(c => !c.Destroyed && type.IsInstanceOfType(c));
+            return Existing(type) ?? Grow(type);
         }
 
         public Component GetComponent(string type)
@@ -165,10 +165,10 @@ namespace UnityEngine
         {
             for (var t = _transform; t != null; t = t.parent)
             {
-                var c = t.gameObject.GetComponent(type);
+                var c = t.gameObject.Existing(type);
                 if (c != null) return c;
             }
-            return null;
+            return Grow(type);
         }
 
         public T[] GetComponentsInParent<T>(bool includeInactive = false)

@@ -75,7 +75,7 @@ namespace UnityEngine
         /// <summary>A prefab is an asset, not part of the scene: Find does not see it, and Instantiate copies it in.</summary>
         internal static GameObject Prefab(string name)
         {
-            var go = new GameObject(name, true);
+            var go = new GameObject(name, true) { Blank = true };
             Object.Live.Remove(go.transform);
             Object.Live.Remove(go);
             return go;

@@ -1,7 +1,11 @@
 // Part of the Unity stand-in for scenes: builds a registered scene as Unity's serializer would leave it
-// with nothing set in the editor. Null serialized references of a component type get a blank placeholder
-// child carrying that component (one per type within one load, so cycles end); of an asset type a blank
-// asset; of GameObject an empty GameObject. Lists and arrays are empty, never null; strings are empty.
+// with nothing set in the editor. Each null serialized reference of a component type gets a placeholder
+// carrying that component, named after the field and its own for each field, except that a type being
+// filled further up reuses that object (so cycles end); of an asset type a blank asset; of GameObject an
+// empty GameObject (a prefab or a panel). A placeholder sits inside two objects of its own, as a label
+// sits in a button's background in the button, so code that looks up from a reference finds objects of
+// that reference and not its owner. Placeholder objects are blank: they carry whatever component the code
+// asks them for (GameObject.Blank). Lists and arrays are empty, never null; strings are empty.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,31 +18,33 @@ namespace UnityEngine.SceneManagement
         {
             var root = new GameObject(sceneName, true);
             root.SceneHandle = handle;
-            var placeholders = new Dictionary<Type, Component>();
             var component = root.AddComponentInternal(rootComponent, false);
-            placeholders[rootComponent] = component;
-            Fill(component, root, placeholders, 0);
+            Fill(component);
             EngineLoop.ActivationChanged(root, true);
             return root;
+        }
+
+        /// <summary>Fills the serialized fields of a component just added, without waking anything.</summary>
+        internal static void Fill(Component component)
+        {
+            Fill(component, component.gameObject, new Dictionary<Type, Component> { { component.GetType(), component } }, 0);
         }
 
         private static void Fill(object target, GameObject owner, Dictionary<Type, Component> placeholders, int depth)
         {
             foreach (var field in Serialization.Fields(target.GetType()))
-                field.SetValue(target, Value(field.FieldType, field.GetValue(target), owner, placeholders, depth));
+                field.SetValue(target, Value(field.FieldType, field.Name, field.GetValue(target), owner, placeholders, depth));
         }
 
-        private static object Value(Type type, object value, GameObject owner, Dictionary<Type, Component> placeholders, int depth)
+        private static object Value(Type type, string name, object value, GameObject owner, Dictionary<Type, Component> placeholders, int depth)
         {
             if (type == typeof(string)) return value ?? "";
             if (value != null && !(value is Object && !(Object)value)) return FillNested(type, value, owner, placeholders, depth);
             if (type == typeof(GameObject))
             {
-                var go = new GameObject("GameObject", true);
-                go.transform.SetParentSilently(owner.transform);
-                return go;
+                return Child(owner, name);
             }
-            if (typeof(Component).IsAssignableFrom(type)) return type.IsAbstract ? null : Placeholder(type, owner, placeholders, depth);
+            if (typeof(Component).IsAssignableFrom(type)) return type.IsAbstract ? null : Placeholder(type, name, owner, placeholders, depth);
             if (typeof(Object).IsAssignableFrom(type)) return BlankAsset(type);
             var element = Serialization.ElementType(type);
             if (element != null) return type.IsArray ? (object)Array.CreateInstance(element, 0) : Activator.CreateInstance(type);
@@ -57,16 +63,23 @@ namespace UnityEngine.SceneManagement
             return value;
         }
 
-        private static Component Placeholder(Type type, GameObject owner, Dictionary<Type, Component> placeholders, int depth)
+        private static Component Placeholder(Type type, string name, GameObject owner, Dictionary<Type, Component> placeholders, int depth)
         {
             Component existing;
             if (placeholders.TryGetValue(type, out existing)) return existing;
-            var go = new GameObject(type.Name, true);
-            go.transform.SetParentSilently(owner.transform);
+            var go = Child(Child(Child(owner, name), name), name);
             var component = type == typeof(Transform) ? go.transform : go.AddComponentInternal(type, false);
             placeholders[type] = component;
             Fill(component, go, placeholders, depth + 1);
+            placeholders.Remove(type);
             return component;
+        }
+
+        private static GameObject Child(GameObject owner, string name)
+        {
+            var go = new GameObject(name, true) { Blank = true };
+            go.transform.SetParentSilently(owner.transform);
+            return go;
         }
 
         /// <summary>A blank asset of the given type (art is never a file here), or null if it cannot be made.</summary>

@@ -1,0 +1,30 @@
+// Part of the Unity stand-in for scene and prefab content: a blank object (a placeholder the scene stand-in
+// made, a prefab loaded as art, or a copy of either) was made in the editor with whatever components the
+// code expects of it, which are not written anywhere here. So it carries each component the code asks it
+// for: asked for one it lacks, it gets it, filled as a scene placeholder is (see SceneBuilder). A search up
+// the parents grows one only when no parent has it; stand-ins probing for an optional companion use
+// Existing, which never grows.
+using System;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public sealed partial class GameObject
+    {
+        internal bool Blank;
+
+        internal Component Existing(Type type)
+        {
+            return Components.FirstOrDefault(c => !c.Destroyed && type.IsInstanceOfType(c));
+        }
+
+        private Component Grow(Type type)
+        {
+            if (!Blank || Destroyed || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Transform)) return null;
+            var component = AddComponentInternal(type, false);
+            SceneManagement.SceneBuilder.Fill(component);
+            if (activeInHierarchy) EngineLoop.ActivationChanged(this, true);
+            return component;
+        }
+    }
+}
