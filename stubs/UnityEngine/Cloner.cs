@@ -88,6 +88,7 @@ namespace UnityEngine
             copy.tag = source.tag;
             copy.layer = source.layer;
             copy.Blank = source.Blank;
+            copy.BlankOwner = source.BlankOwner;
             foreach (var c in source.Components.Where(c => !(c is Transform) && !c.Destroyed))
             {
                 var cc = (Component)Activator.CreateInstance(c.GetType(), true);

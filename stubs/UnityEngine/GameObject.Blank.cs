@@ -1,9 +1,11 @@
 // Part of the Unity stand-in for scene and prefab content: a blank object (a placeholder the scene stand-in
 // made, a prefab loaded as art, or a copy of either) was made in the editor with whatever components the
 // code expects of it, which are not written anywhere here. So it carries each component the code asks it
-// for: asked for one it lacks, it gets it, filled as a scene placeholder is (see SceneBuilder). A search up
+// for: asked for one it lacks, it gets it, filled as a scene placeholder is (see SceneBuilder); asked for a
+// child it lacks (Transform.GetChild), it gets blank children up to that one. A search up
 // the parents grows one only when no parent has it; stand-ins probing for an optional companion use
-// Existing, which never grows.
+// Existing, which never grows. The prefab of a factory (a GameObject field of a component named
+// <X>Controller, as the game names its widget factories) asked for a base type of an <X> carries an <X>.
 using System;
 using System.Linq;
 
@@ -12,6 +14,7 @@ namespace UnityEngine
     public sealed partial class GameObject
     {
         internal bool Blank;
+        internal Type BlankOwner;
 
         internal Component Existing(Type type)
         {
@@ -21,7 +24,9 @@ namespace UnityEngine
         private Component Grow(Type type)
         {
             if (!Blank || Destroyed || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Transform)) return null;
-            var component = AddComponentInternal(type, false);
+            var made = BlankOwner == null || !BlankOwner.Name.EndsWith("Controller") ? null : BlankOwner.Assembly.GetTypes()
+                .FirstOrDefault(t => t.Name + "Controller" == BlankOwner.Name && type.IsAssignableFrom(t) && !t.IsAbstract);
+            var component = AddComponentInternal(made ?? type, false);
             SceneManagement.SceneBuilder.Fill(component);
             if (activeInHierarchy) EngineLoop.ActivationChanged(this, true);
             return component;

@@ -48,6 +48,12 @@ namespace UnityEngine
             return asset;
         }
 
+        /// <summary>Every object of the type, active or not, assets included.</summary>
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object
+        {
+            return Object.Live.OfType<T>().Where(o => !o.Destroyed).ToArray();
+        }
+
         public static AsyncOperation UnloadUnusedAssets()
         {
             Loaded.Clear();

@@ -31,6 +31,7 @@ namespace UnityEngine
 
         public Transform GetChild(int index)
         {
+            while (index >= Children.Count && gameObject.Blank) new GameObject("GameObject", true) { Blank = true }.transform.SetParentSilently(this);
             return Children[index];
         }
 

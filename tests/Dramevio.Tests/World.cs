@@ -8,7 +8,8 @@ using Xunit;
 namespace Dramevio.Tests
 {
     /// <summary>
-    /// Gives each test an empty world and its own data folder, as a fresh start of the player would.
+    /// Gives each test an empty world (no objects, active or not, and no assets) and its own data
+    /// folder, as a fresh start of the player would.
     /// </summary>
     public abstract class World : IDisposable
     {
@@ -29,8 +30,8 @@ namespace Dramevio.Tests
 
         private static void Clear()
         {
-            foreach (var go in UnityEngine.Object.FindObjectsOfType<GameObject>())
-                if (go.transform.parent == null) UnityEngine.Object.DestroyImmediate(go);
+            foreach (var o in Resources.FindObjectsOfTypeAll<UnityEngine.Object>())
+                if (!(o is Component)) UnityEngine.Object.DestroyImmediate(o, true);
             EngineLoop.Step(0f);
         }
 
