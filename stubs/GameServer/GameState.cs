@@ -47,6 +47,8 @@ namespace GameServer
             public bool Closed;
         }
 
+        // The newest app version published and the oldest one still allowed to run (0: none published).
+        public int LatestAppVersion, MinAppVersion;
         public int NextUserId = 1001;
         public Dictionary<string, User> Users = new Dictionary<string, User>();
         public Dictionary<string, Order> Orders = new Dictionary<string, Order>();

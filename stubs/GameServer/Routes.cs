@@ -35,6 +35,10 @@ namespace GameServer
             _dataRoot = Path.GetFullPath(dataRoot);
             State = state;
             _speechPort = speechPort;
+            // The accounts server.json lists exist from the start.
+            foreach (var account in Load("server.json")["accounts"].AsArray())
+                if (State.FindByName((string)account["name"]) == null)
+                    State.Register((string)account["name"], (string)account["password"], (string)account["email"]);
         }
 
         private string Host

@@ -72,6 +72,18 @@ namespace GameServer
             }
         }
 
+        // Stands in for publishing an app build in the stores: apps older than version are offered
+        // it from now on, and with forced they must install it.
+        public void PublishAppVersion(int version, bool forced)
+        {
+            lock (_routes.State)
+            {
+                _routes.State.LatestAppVersion = version;
+                _routes.State.MinAppVersion = forced ? version : Math.Min(_routes.State.MinAppVersion, version);
+                _routes.State.Save();
+            }
+        }
+
         // Blocks until the process is asked to stop (Ctrl+C or SIGTERM).
         public void WaitForShutdown()
         {

@@ -44,7 +44,7 @@ namespace GameServer
                 if (content != null)
                     versions[q["appFeatureId"]] = new JsonObject { [q["appVersion"]] = content.DeepClone() };
                 reply["appContentVersionsByFeatures"] = versions;
-                reply["appUpdate"] = null;
+                reply["appUpdate"] = AppUpdate(q["appVersion"]);
                 reply["appContentVersionsByFeaturesTimestamp"] = Timestamp("server.json");
             }
 
@@ -89,6 +89,20 @@ namespace GameServer
                 reply["learningProgressTimestamp"] = user == null ? 0 : user.ResultsTimestamp;
             }
             return reply;
+        }
+
+        // An app older than the newest published version is offered it; one older than the oldest
+        // version still allowed must update.
+        private JsonObject AppUpdate(string appVersion)
+        {
+            long version = Number(appVersion);
+            if (version >= State.LatestAppVersion)
+                return null;
+            return new JsonObject
+            {
+                ["version"] = State.LatestAppVersion, ["forceUpdate"] = version < State.MinAppVersion,
+                ["url"] = (string)Load("server.json")["appUrl"], ["description"] = ""
+            };
         }
 
         // For each locale asked, the dictionaries of strings/<locale>.json newer than the
