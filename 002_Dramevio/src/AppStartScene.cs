@@ -158,6 +158,7 @@ public class AppStartScene : HKAppScene
 		StartCoroutine(
 			DataLoadingController.Load(registerRequest.WrapInReceiverCollection(), ErrorHandlerAdapter.Instance, null, (result)=>{
 				LoginSuccess(registerRequest, e, false);
+				AppSettings.Instance.AuthSettings.IsAnonUser = true;
 			}, DataLoadingType.RetryCancel));
 	}
 	

@@ -7,9 +7,9 @@ namespace Dramevio.UI.Dashboard
 {
     /// <summary>
     /// The ranking tab: one row per user, ordered by place in the chosen ranking (score, progress or
-    /// study time), the current user's row in the selected colour. Each row prefab carries three
-    /// labels, in order: place, name and value. The filter buttons' click callbacks must be wired to
-    /// the Btn handlers below.
+    /// study time), the current user's row in the selected colour. Each row prefab carries a
+    /// DashboardRankingRow with its place, name and value labels. The filter buttons' click
+    /// callbacks must be wired to the Btn handlers below.
     /// </summary>
     public class DashboardRanking : MonoBehaviour
     {
@@ -92,12 +92,12 @@ namespace Dramevio.UI.Dashboard
             foreach (var pair in ranked)
             {
                 var row = NGUITools.AddChild(_rowsGrid.gameObject, _rowPrefab);
-                var labels = row.GetComponentsInChildren<UILabel>(true);
+                var labels = row.GetComponent<DashboardRankingRow>();
                 RankingFilterRecord record = RecordOf(pair.Value);
-                labels[0].text = record.place;
-                labels[1].text = pair.Value.userName;
-                labels[2].text = ValueText(record.value);
-                foreach (var label in labels)
+                labels.place.text = record.place;
+                labels.userName.text = pair.Value.userName;
+                labels.value.text = ValueText(record.value);
+                foreach (var label in new[] { labels.place, labels.userName, labels.value })
                 {
                     label.color = pair.Key == _currentUserId ? _selectedColor : _activeColor;
                 }
