@@ -28,7 +28,7 @@ namespace Dramevio.Tests
             Clear();
         }
 
-        private static void Clear()
+        protected static void Clear()
         {
             foreach (var o in Resources.FindObjectsOfTypeAll<UnityEngine.Object>())
                 if (!(o is Component)) UnityEngine.Object.DestroyImmediate(o, true);
