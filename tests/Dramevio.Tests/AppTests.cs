@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Reflection;
 using System.Threading;
 using AppNavigationService;
 using Dramevio.Common.Caching;
@@ -52,10 +53,18 @@ namespace Dramevio.Tests
             Prefab.Get<GameObject>(hud, "_mentorButton").transform.parent = Prefab.Get<UIGrid>(hud, "_gridRight").transform;
         }
 
-        /// <summary>A start of the player, with the data folder as the last run left it.</summary>
+        /// <summary>
+        /// A start of the player, with the data folder as the last run left it: a new process, so no
+        /// objects and none of the program's static caches (the reports of the last user, the data
+        /// provider, a sync request not yet answered).
+        /// </summary>
         private static void Start()
         {
             Clear();
+            const BindingFlags statics = BindingFlags.Static | BindingFlags.NonPublic;
+            typeof(LessonManager).GetField("_reports", statics).SetValue(null, null);
+            typeof(HKAppScene).GetField("_dataProvider", statics).SetValue(null, null);
+            typeof(Dramevio.Common.Requests.Remote.SyncRequestHost).GetField("_current", statics).SetValue(null, null);
             SceneManager.LoadScene("App-Start");
         }
 
