@@ -2,10 +2,10 @@
 // made, a prefab loaded as art, or a copy of either) was made in the editor with whatever components the
 // code expects of it, which are not written anywhere here. So it carries each component the code asks it
 // for: asked for one it lacks, it gets it, filled as a scene placeholder is (see SceneBuilder); asked for a
-// child it lacks (Transform.GetChild), it gets blank children up to that one. A search up
-// the parents grows one only when no parent has it; stand-ins probing for an optional companion use
-// Existing, which never grows. The prefab of a factory (a GameObject field of a component named
-// <X>Controller, as the game names its widget factories) asked for a base type of an <X> carries an <X>.
+// child it lacks (Transform.GetChild), it gets blank children up to that one. A search up the parents
+// grows one only when no parent has it; stand-ins probing for an optional companion use Existing, which
+// never grows. The prefab of a factory (a GameObject field of a component named <X>Controller, as the
+// game names its widget factories) asked for a base type of an <X> carries an <X>.
 using System;
 using System.Linq;
 
