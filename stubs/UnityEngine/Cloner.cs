@@ -87,6 +87,8 @@ namespace UnityEngine
             map[source.transform] = copy.transform;
             copy.tag = source.tag;
             copy.layer = source.layer;
+            copy.Blank = source.Blank;
+            copy.BlankOwner = source.BlankOwner;
             foreach (var c in source.Components.Where(c => !(c is Transform) && !c.Destroyed))
             {
                 var cc = (Component)Activator.CreateInstance(c.GetType(), true);

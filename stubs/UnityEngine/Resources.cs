@@ -48,6 +48,12 @@ namespace UnityEngine
             return asset;
         }
 
+        /// <summary>Every object of the type, active or not, assets included.</summary>
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object
+        {
+            return Object.Live.OfType<T>().Where(o => !o.Destroyed).ToArray();
+        }
+
         public static AsyncOperation UnloadUnusedAssets()
         {
             Loaded.Clear();
@@ -75,7 +81,7 @@ namespace UnityEngine
         /// <summary>A prefab is an asset, not part of the scene: Find does not see it, and Instantiate copies it in.</summary>
         internal static GameObject Prefab(string name)
         {
-            var go = new GameObject(name, true);
+            var go = new GameObject(name, true) { Blank = true };
             Object.Live.Remove(go.transform);
             Object.Live.Remove(go);
             return go;
