@@ -30,30 +30,27 @@ namespace UnityEngine
         public static void Step(float deltaTime)
         {
             Time.Advance(deltaTime);
-            foreach (var c in Behaviours().Where(b => !b.StartCalled && b.Awoken && b.isActiveAndEnabled).ToArray())
+            // One snapshot serves the frame: what is made during it gets its Start next frame and
+            // so has no Update or LateUpdate before then.
+            var behaviours = Object.Live.OfType<Behaviour>().Where(b => !b.Destroyed).ToArray();
+            foreach (var c in behaviours.Where(b => !b.StartCalled && b.Awoken && b.isActiveAndEnabled).ToArray())
             {
                 if (c.Destroyed || c.StartCalled || !c.isActiveAndEnabled) continue;
                 c.StartCalled = true;
                 Send(c, "Start");
             }
-            foreach (var c in Behaviours().Where(b => b.StartCalled).ToArray())
-                if (!c.Destroyed && c.isActiveAndEnabled) Send(c, "Update");
+            foreach (var c in behaviours)
+                if (c.StartCalled && !c.Destroyed && c.isActiveAndEnabled) Send(c, "Update");
             RunTimers();
             foreach (var co in Coroutines.ToArray())
                 if (!co.Done && co.Ready(false)) Advance(co);
-            foreach (var c in Behaviours().Where(b => b.StartCalled).ToArray())
-                if (!c.Destroyed && c.isActiveAndEnabled) Send(c, "LateUpdate");
+            foreach (var c in behaviours)
+                if (c.StartCalled && !c.Destroyed && c.isActiveAndEnabled) Send(c, "LateUpdate");
             _inEndOfFrame = true;
             foreach (var co in Coroutines.ToArray())
                 if (!co.Done && co.Ready(true)) Advance(co);
             _inEndOfFrame = false;
             FlushDestroyed();
-        }
-
-        /// <summary>Runs frames of deltaTime seconds until seconds have passed.</summary>
-        public static void Run(float seconds, float deltaTime = 1f / 30f)
-        {
-            for (float t = 0; t < seconds - 1e-5f; t += deltaTime) Step(deltaTime);
         }
 
         internal static void FlushDestroyed()
@@ -64,11 +61,6 @@ namespace UnityEngine
                 DestroyQueue.Clear();
                 foreach (var o in queue) if (!o.Destroyed) o.DestroyNow();
             }
-        }
-
-        private static IEnumerable<Behaviour> Behaviours()
-        {
-            return Object.Live.OfType<Behaviour>().Where(b => !b.Destroyed).ToList();
         }
 
         internal static void Awaken(Component c)
