@@ -14,10 +14,7 @@ namespace Dramevio.Tests
 
         public GameEntityTests()
         {
-            var go = new GameObject("camera") { tag = "MainCamera" };
-            go.transform.position = new Vector3(0, 5, 0);
-            go.transform.rotation = Quaternion.Euler(90, 0, 0);
-            _camera = go.AddComponent<Camera>();
+            _camera = MainCamera(5);
         }
 
         private class StateRecorder : GameObjectStateController

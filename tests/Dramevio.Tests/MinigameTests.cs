@@ -28,10 +28,7 @@ namespace Dramevio.Tests
 
         public MinigameTests()
         {
-            var eye = new GameObject("camera") { tag = "MainCamera" };
-            eye.transform.position = new Vector3(0, 5, 0);
-            eye.transform.rotation = Quaternion.Euler(90, 0, 0);
-            _camera = eye.AddComponent<Camera>();
+            _camera = MainCamera(5);
             Prefab.Make<HKGameUIManager>(m => Prefab.Get<UICamera>(m, "_uiCamera").gameObject.AddComponent<Camera>());
             Factory<HintWidgetController, HintWidget>();
             Factory<MentorWidgetController, MentorWidget>();

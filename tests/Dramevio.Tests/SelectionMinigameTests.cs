@@ -91,15 +91,6 @@ namespace Dramevio.Tests
             return lesson;
         }
 
-        /// <summary>The lesson scene's camera, looking down on the floor.</summary>
-        private static void MainCamera()
-        {
-            var go = new GameObject("camera") { tag = "MainCamera" };
-            go.transform.position = new Vector3(0, 10, 0);
-            go.transform.rotation = Quaternion.Euler(90, 0, 0);
-            go.AddComponent<Camera>();
-        }
-
         private static void Tap(Component target)
         {
             var screen = Camera.main.WorldToScreenPoint(target.transform.position);
@@ -294,7 +285,7 @@ namespace Dramevio.Tests
         [Fact]
         public void SingleSelectGivesTheFullScoreForTheRightPinOnlyAndRemovesThePins()
         {
-            MainCamera();
+            MainCamera(10);
             Thing("bed", Vector3.zero, go => Spots(go, "pillow", "sheet"));
             var pins = Prefab.Make<Pin3D>(p => Prefab.Set(p, "_pinPref", Prefab.Make<Pin3DWidget>().gameObject));
             Prefab.Make<HKGameUIManager>(m => Prefab.Set(m, "_widgets", new List<Component> { pins }));
@@ -393,7 +384,7 @@ namespace Dramevio.Tests
         [Fact]
         public void InspectSetReplacesEachTappedObjectByTheChosenVariantAndScoresTheRightShare()
         {
-            MainCamera();
+            MainCamera(10);
             var ui = GameUI();
             var controller = InspectWidget();
             foreach (var key in new[] { "sheet-white", "sheet-torn" }) Thing(key, new Vector3(0, -20, 0), Surface);
@@ -519,7 +510,7 @@ namespace Dramevio.Tests
         [Fact]
         public void SortItemsScoresTheBandOfItemsTappedOntoTheirCategoryBeforeTimeRunsOutEachTimeItRuns()
         {
-            MainCamera();
+            MainCamera(10);
             GameUI();
             Thing("counter", new Vector3(0, 0, -3), go => Spots(go, "spawn", "throw"));
             var targets = new[] { "linen-cart", "bin" }.Select((id, i) => Thing(id, new Vector3(4 * i - 2, 0, 0), go => { Surface(go); Spots(go, "hit"); })).ToArray();

@@ -39,5 +39,14 @@ namespace Dramevio.Tests
         {
             for (int i = 0; i < count; i++) EngineLoop.Step(deltaTime);
         }
+
+        /// <summary>The lesson scene's main camera, looking straight down on the floor from the height given.</summary>
+        protected static Camera MainCamera(float height)
+        {
+            var go = new GameObject("camera") { tag = "MainCamera" };
+            go.transform.position = new Vector3(0, height, 0);
+            go.transform.rotation = Quaternion.Euler(90, 0, 0);
+            return go.AddComponent<Camera>();
+        }
     }
 }
