@@ -31,32 +31,19 @@ namespace Dramevio.Tests
         {
             HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + _server.Port);
             Program.RegisterScenes();
-            SceneManager.sceneLoaded += LayOutTheGameHud;
         }
 
         public override void Dispose()
         {
-            SceneManager.sceneLoaded -= LayOutTheGameHud;
             HttpClient.DefaultProxy = _proxy;
             _server.Dispose();
             base.Dispose();
         }
 
         /// <summary>
-        /// The in-game HUD as its scene lays it out: the HUD finds its buttons in its right grid, and
-        /// which grid holds which button is not in the code for the scene stand-in to follow.
-        /// </summary>
-        private static void LayOutTheGameHud(Scene scene, LoadSceneMode mode)
-        {
-            if (scene.name != GameUIScene.UnitySceneName) return;
-            var hud = scene.GetRootGameObjects()[0].GetComponent<GameUIScene>().gameHUD;
-            Prefab.Get<GameObject>(hud, "_mentorButton").transform.parent = Prefab.Get<UIGrid>(hud, "_gridRight").transform;
-        }
-
-        /// <summary>
         /// A start of the player, with the data folder as the last run left it: a new process, so no
         /// objects and none of the program's static caches (the reports of the last user, the data
-        /// provider, a sync request not yet answered).
+        /// provider, a sync request not yet answered, the scene layout the host was given).
         /// </summary>
         private static void Start()
         {
@@ -65,6 +52,7 @@ namespace Dramevio.Tests
             typeof(LessonManager).GetField("_reports", statics).SetValue(null, null);
             typeof(HKAppScene).GetField("_dataProvider", statics).SetValue(null, null);
             typeof(Dramevio.Common.Requests.Remote.SyncRequestHost).GetField("_current", statics).SetValue(null, null);
+            ((System.Collections.IList)typeof(Program).GetField("Authored", statics).GetValue(null)).Clear();
             SceneManager.LoadScene("App-Start");
         }
 
@@ -315,10 +303,14 @@ namespace Dramevio.Tests
             Until(At<AppLobbyScene>);
         }
 
-        /// <summary>Opens the first package; the lesson page size is a layout number the lobby scene sets.</summary>
+        /// <summary>
+        /// Opens the first package, with the layout the scenes would give: the lobby's lesson page size, and
+        /// the button the in-game HUD finds in its right grid.
+        /// </summary>
         private static void OpenPackage()
         {
-            Do("set LobbyNavigationWidget.settings.LessonsMaxCount 3", "call MenuCategoryViewController[Front Office].CategoryBtnClick");
+            Do("set LobbyNavigationWidget.settings.LessonsMaxCount 3", "set GameHUDWidget._mentorButton.transform.parent GameHUDWidget._gridRight.transform",
+                "call MenuCategoryViewController[Front Office].CategoryBtnClick");
             Frames(10);
             Do("call MenuPackageViewController[Check-in].PackageBtnClick");
             Frames(10);
