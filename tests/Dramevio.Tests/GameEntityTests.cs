@@ -27,18 +27,12 @@ namespace Dramevio.Tests
         /// <summary>An entity as a prefab leaves it: fields set before it wakes, a box collider unless size is zero.</summary>
         private static T Entity<T>(string name, Vector3 position, Vector3 size, System.Action<T, BoxCollider> setup = null) where T : ObjectProperty
         {
-            var go = new GameObject(name);
-            go.SetActive(false);
-            go.transform.position = position;
-            var behaviour = go.AddComponent<GameObjectBehaviour>();
-            behaviour.objectStates = new string[0];
-            behaviour.StateControllers = new GameObjectStateController[0];
-            var box = size == Vector3.zero ? null : go.AddComponent<BoxCollider>();
-            if (box != null) box.size = size;
-            var property = go.AddComponent<T>();
+            BoxCollider box;
+            var behaviour = SceneObject(name, position, size, out box);
+            var property = behaviour.gameObject.AddComponent<T>();
             behaviour.properties = new List<ObjectProperty> { property };
             if (setup != null) setup(property, box);
-            go.SetActive(true);
+            behaviour.gameObject.SetActive(true);
             return property;
         }
 

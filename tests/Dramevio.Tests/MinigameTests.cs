@@ -75,14 +75,9 @@ namespace Dramevio.Tests
         /// </summary>
         private static GameObjectBehaviour Thing(string id, Vector3 position, Vector3 size, params Type[] properties)
         {
-            var go = new GameObject(id);
-            go.SetActive(false);
-            go.transform.position = position;
-            var behaviour = go.AddComponent<GameObjectBehaviour>();
-            behaviour.objectStates = new string[0];
-            behaviour.StateControllers = new GameObjectStateController[0];
-            var box = size == Vector3.zero ? null : go.AddComponent<BoxCollider>();
-            if (box != null) box.size = size;
+            BoxCollider box;
+            var behaviour = SceneObject(id, position, size, out box);
+            var go = behaviour.gameObject;
             behaviour.properties = properties.Select(t => (ObjectProperty)go.AddComponent(t)).ToList();
             foreach (var property in behaviour.properties)
             {

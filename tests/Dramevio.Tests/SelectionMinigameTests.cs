@@ -104,15 +104,11 @@ namespace Dramevio.Tests
         /// </summary>
         private static GameObjectBehaviour Thing(string id, Vector3 position, Action<GameObject> build = null)
         {
-            var go = new GameObject(id);
-            go.SetActive(false);
-            go.transform.position = position;
-            var behaviour = go.AddComponent<GameObjectBehaviour>();
+            BoxCollider box;
+            var behaviour = SceneObject(id, position, Vector3.one, out box);
+            var go = behaviour.gameObject;
             behaviour.objectKey = id;
             behaviour.objectAsset = go;
-            behaviour.objectStates = new string[0];
-            behaviour.StateControllers = new GameObjectStateController[0];
-            go.AddComponent<BoxCollider>();
             if (build != null) build(go);
             behaviour.properties = go.GetComponents<ObjectProperty>().ToList();
             go.SetActive(true);

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Dramevio.GameEntity;
 using UnityEngine;
 using Xunit;
 
@@ -47,6 +48,23 @@ namespace Dramevio.Tests
             go.transform.position = new Vector3(0, height, 0);
             go.transform.rotation = Quaternion.Euler(90, 0, 0);
             return go.AddComponent<Camera>();
+        }
+
+        /// <summary>
+        /// A scene object of a lesson as its prefab leaves it, not yet awake: a behaviour with no states, and a
+        /// box collider of the size given unless it is zero.
+        /// </summary>
+        protected static GameObjectBehaviour SceneObject(string name, Vector3 position, Vector3 size, out BoxCollider box)
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            go.transform.position = position;
+            var behaviour = go.AddComponent<GameObjectBehaviour>();
+            behaviour.objectStates = new string[0];
+            behaviour.StateControllers = new GameObjectStateController[0];
+            box = size == Vector3.zero ? null : go.AddComponent<BoxCollider>();
+            if (box != null) box.size = size;
+            return behaviour;
         }
     }
 }
