@@ -89,6 +89,7 @@ namespace UnityEngine
             copy.layer = source.layer;
             copy.Blank = source.Blank;
             copy.BlankOwner = source.BlankOwner;
+            copy.Cloned = true;
             foreach (var c in source.Components.Where(c => !(c is Transform) && !c.Destroyed))
             {
                 var cc = (Component)Activator.CreateInstance(c.GetType(), true);

@@ -5,7 +5,9 @@
 // child it lacks (Transform.GetChild), it gets blank children up to that one. A search up the parents
 // grows one only when no parent has it; stand-ins probing for an optional companion use Existing, which
 // never grows. The prefab of a factory (a GameObject field of a component named <X>Controller, as the
-// game names its widget factories) asked for a base type of an <X> carries an <X>.
+// game names its widget factories) asked for a base type of an <X> carries an <X>; that object is then known
+// to be the factory's prefab, an asset in no scene (unless it is itself a copy): as in Unity, it is not
+// active in the hierarchy, so no search finds it and it gets no messages.
 using System;
 using System.Linq;
 
@@ -15,6 +17,8 @@ namespace UnityEngine
     {
         internal bool Blank;
         internal Type BlankOwner;
+        internal bool Cloned;
+        internal bool Asset;
 
         internal Component Existing(Type type)
         {
@@ -26,6 +30,7 @@ namespace UnityEngine
             if (!Blank || Destroyed || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Transform)) return null;
             var made = BlankOwner == null || !BlankOwner.Name.EndsWith("Controller") ? null : BlankOwner.Assembly.GetTypes()
                 .FirstOrDefault(t => t.Name + "Controller" == BlankOwner.Name && type.IsAssignableFrom(t) && !t.IsAbstract);
+            Asset |= made != null && !Cloned;
             var component = AddComponentInternal(made ?? type, false);
             SceneManagement.SceneBuilder.Fill(component);
             if (activeInHierarchy) EngineLoop.ActivationChanged(this, true);

@@ -47,7 +47,7 @@ namespace UnityEngine
         {
             get
             {
-                if (Destroyed || !_activeSelf) return false;
+                if (Destroyed || !_activeSelf || Asset) return false;
                 var parent = _transform == null ? null : _transform.parent;
                 return parent == null || parent.gameObject.activeInHierarchy;
             }

@@ -65,6 +65,11 @@ namespace UnityEngine.SceneManagement
             Registered.Add(new KeyValuePair<string, Type>(sceneName, rootComponent));
         }
 
+        internal static HashSet<Type> SceneClasses()
+        {
+            return new HashSet<Type>(Registered.Select(p => p.Value));
+        }
+
         public static int sceneCount { get { return Loaded.Count; } }
 
         public static Scene GetActiveScene()

@@ -200,7 +200,7 @@ namespace Dramevio.Tests
         }
 
         [Fact]
-        public void ALessonRunsToTheResultPanelItsReportIsKeptAndTheNextSyncUploadsItAsTheLobbysProgress()
+        public void ALessonsQuizIsAnsweredItsScoreShowsOnTheResultPanelItsReportIsKeptAndTheNextSyncUploadsItAsTheLobbysProgress()
         {
             Start();
             UntilLogin();
@@ -209,15 +209,24 @@ namespace Dramevio.Tests
             Until(At<AppLobbyScene>);
             OpenPackage();
             Do("call MenuLessonViewController[Welcoming].LessonBtnClick");
+            Until(() => UnityEngine.Object.FindObjectOfType<QuizWidgetAnswer>() != null);
+            // The two questions come shuffled: the first one's right answer and the second one's wrong one,
+            // each when its question shows.
+            foreach (var answer in new[] { "Every time", "Clean the room quickly" }.OrderBy(a => Shows(a) ? 0 : 1))
+            {
+                Do("call QuizWidgetAnswer[" + answer + "].OnPress false", "call QuizWidget.ConfirmButtonClick");
+                Frames(15);
+            }
             Until(() => At<AppGameRootScene>() && UnityEngine.Object.FindObjectOfType<GameResultWidget>() != null);
-            Assert.Equal("1", LessonManager.Reports.Single().lessonid);
+            Assert.True(Shows("50%"));
+            Assert.Equal(5, LessonManager.Reports.Single().points);
 
             Do("call GameResultWidget.OKBtnClick");
             Until(At<AppLobbyScene>);
 
             Assert.Empty(LessonManager.Reports);
             var progress = ResponseCaching.LoadLearningProgressFromCache("1001").learningProgress["101"].LessonsNormProgresses["1"];
-            Assert.Equal(1, progress.numFailed);
+            Assert.Equal(new[] { 1, 0 }, new[] { progress.numPassed, progress.numFailed });
         }
 
         [Fact]
@@ -267,7 +276,7 @@ namespace Dramevio.Tests
             Do("call MenuPackageViewController[Check-in].PackageBtnClick");
             Frames(10);
             Do("call MenuLessonViewController[Welcoming].LessonBtnClick");
-            Until(() => At<AppGameRootScene>() && UnityEngine.Object.FindObjectOfType<GameResultWidget>() != null);
+            Until(() => At<AppGameRootScene>() && UnityEngine.Object.FindObjectOfType<QuizWidget>() != null);
             Do("key Escape");
             Assert.Equal(CommonLocalization.ExitToMenu, Box);
             Do("key Escape");
@@ -304,12 +313,13 @@ namespace Dramevio.Tests
         }
 
         /// <summary>
-        /// Opens the first package, with the layout the scenes would give: the lobby's lesson page size, and
-        /// the button the in-game HUD finds in its right grid.
+        /// Opens the first package, with the layout the scenes would give: the lobby's lesson page size, the
+        /// button the in-game HUD finds in its right grid, and the result panel's stars.
         /// </summary>
         private static void OpenPackage()
         {
             Do("set LobbyNavigationWidget.settings.LessonsMaxCount 3", "set GameHUDWidget._mentorButton.transform.parent GameHUDWidget._gridRight.transform",
+                "set GameResultWidgetController._widgetPref.GameResultWidget._stars 4",
                 "call MenuCategoryViewController[Front Office].CategoryBtnClick");
             Frames(10);
             Do("call MenuPackageViewController[Check-in].PackageBtnClick");
@@ -319,6 +329,12 @@ namespace Dramevio.Tests
         private bool Downloaded(string file)
         {
             return System.IO.Directory.GetFiles(DataPath, file, System.IO.SearchOption.AllDirectories).Any();
+        }
+
+        /// <summary>Whether an active label shows the text.</summary>
+        private static bool Shows(string text)
+        {
+            return UnityEngine.Object.FindObjectsOfType<UILabel>().Any(l => l.text.Contains(text));
         }
 
         private static MenuCategoryViewController Category(string title)
