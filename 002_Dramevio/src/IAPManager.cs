@@ -33,7 +33,7 @@ public class IAPManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The store's own price text, or null for a product it does not sell.
+    /// The store's own price text, or null when it has none.
     /// </summary>
     public string GetPurchasePrice(string productId)
     {

@@ -179,7 +179,7 @@ namespace Dramevio.Tests
         }
 
         [Fact]
-        public void LobbyListsTheServersLessonTreeAFreeLessonOpensTheGameAndALessonNotOwnedOffersAPurchaseTheStoreLeavesUnpaid()
+        public void LobbyListsTheServersLessonTreeAFreeLessonOpensTheGameAndALessonNotOwnedIsOrderedButTheStoreLeavesItUnpaid()
         {
             PlayNow();
             var package = App.Instance.Lessons.Single(c => c.Id == "1").Packages.Single(p => p.Id == "101");
@@ -190,9 +190,14 @@ namespace Dramevio.Tests
             Assert.Equal(CommonLocalization.LessonNotOwned, Box);
             Do("call AppMessageBoxWidget.OkBtnClick");
             Until(() => SystemUIScene.IapWidget.IsActive);
-            Assert.False(Prefab.Get<GameObject>(SystemUIScene.IapWidget, "_purchaseButton").activeSelf);
-            Do("key Escape");
-            Assert.False(package.Owned);
+            Assert.True(Shows("2.99"));
+            Do("call PurchaseSelectionButton.OnSelectionValueChange true", "call IAPWidget.PurchaseBtnClick");
+            Until(() => Box != null);
+            Assert.Equal(CommonLocalization.PurchaseFail, Box);
+            Assert.NotNull(SystemUIScene.IapManager.CurrentOrderID);
+            Do("call AppMessageBoxWidget.OkBtnClick", "call LobbyUIScene.RestorePurchaseBtn_OnClick");
+            Until(At<AppLobbyScene>);
+            Assert.False(App.Instance.Lessons.Single(c => c.Id == "1").Packages.Single(p => p.Id == "101").Owned);
 
             Do("call MenuLessonViewController[Welcoming].LessonBtnClick");
             Until(At<AppGameRootScene>);

@@ -176,14 +176,15 @@ namespace Dramevio.Tests
         }
 
         [Fact]
-        public void StoreRefusesAPurchaseUnlessTheTestOffersTheProduct()
+        public void StoreListsEveryProductButRefusesAPurchaseUnlessTheTestOffersIt()
         {
             var store = new GameObject("store").AddComponent<IAPManager>();
             var results = new List<string>();
             store.OnIAPStateChanged += (result, receipt) => results.Add(result + (receipt != null ? " with receipt" : ""));
 
             Assert.True(store.IsInitialized);
-            Assert.False(store.CheckIsAvailable("pkg.30d"));
+            Assert.True(store.CheckIsAvailable("pkg.30d"));
+            Assert.Null(store.GetPurchasePrice("pkg.30d"));
             store.BuyProduct("pkg.30d");
             Frames(1);
             PlatformStore.Offer("pkg.30d", "$9.99");
