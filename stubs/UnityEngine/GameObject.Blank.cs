@@ -6,8 +6,8 @@
 // grows one only when no parent has it; stand-ins probing for an optional companion use Existing, which
 // never grows. The prefab of a factory (a GameObject field of a component named <X>Controller, as the
 // game names its widget factories) asked for a base type of an <X> carries an <X>; that object is then known
-// to be the factory's prefab, an asset in no scene (unless it is itself a copy): as in Unity, it is not
-// active in the hierarchy, so no search finds it and it gets no messages.
+// to be the factory's prefab (unless it is itself a copy). A prefab is an asset in no scene: as in Unity, it
+// is not active in the hierarchy, so no search finds it or its components and they get no messages.
 using System;
 using System.Linq;
 

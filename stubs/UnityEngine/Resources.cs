@@ -78,10 +78,13 @@ namespace UnityEngine
             return null;
         }
 
-        /// <summary>A prefab is an asset, not part of the scene: Find does not see it, and Instantiate copies it in.</summary>
+        /// <summary>
+        /// A prefab is an asset, not part of the scene: Find does not see it or the components it grows, they get no
+        /// messages, and Instantiate copies it in.
+        /// </summary>
         internal static GameObject Prefab(string name)
         {
-            var go = new GameObject(name, true) { Blank = true };
+            var go = new GameObject(name, true) { Blank = true, Asset = true };
             Object.Live.Remove(go.transform);
             Object.Live.Remove(go);
             return go;

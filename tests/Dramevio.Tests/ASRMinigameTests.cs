@@ -20,13 +20,12 @@ namespace Dramevio.Tests
 {
     /// <summary>
     /// The ASR minigame as a lesson runs it: the game UI scene, the player, the dialogue panel and an actor with
-    /// lip-sync in place, the SPID info pointing at the speech-server stand-in, the microphone hearing a WAV file.
+    /// lip-sync in place, the SPID info pointing at the speech-server stand-in, a microphone that hears silence.
     /// </summary>
     public class ASRMinigameTests : World
     {
         private readonly GameServer.ServerHandle _server = GameServer.Server.Start(0, 0);
         private readonly AudioClip _line = AudioClip.Create("line", 800, 1, 8000, false);
-        private readonly Salsa3D _lips;
         private readonly List<List<QasarResult>> _replies = new List<List<QasarResult>>();
         private readonly ASRMinigame _asr = new ASRMinigame
         {
@@ -55,8 +54,7 @@ namespace Dramevio.Tests
             panel.gameObject.SetActive(false);
             Prefab.Make<DialogueWidgetController>(c => Prefab.Set(c, "_widgetPref", panel.gameObject));
             var guest = Prefab.Make<GameObjectBehaviour>();
-            _lips = new GameObject("head").AddComponent<Salsa3D>();
-            _lips.transform.parent = guest.transform;
+            new GameObject("head").AddComponent<Salsa3D>().transform.parent = guest.transform;
             ResourceManager.Instance.RegisterResource(Resource.CreateResource("guest", guest.gameObject));
             ResourceManager.Instance.RegisterResource(Resource.CreateResource("line", _line));
             LocalizationManager.Instance.UpdateDictionary("en_US", "lesson", new Dictionary<string, string> { { "greet", "Good morning, sir!" } }, true);
@@ -66,7 +64,6 @@ namespace Dramevio.Tests
         public override void Dispose()
         {
             Microphone.Device = null;
-            Microphone.InputFile = null;
             _server.Dispose();
             base.Dispose();
         }
@@ -92,27 +89,6 @@ namespace Dramevio.Tests
                 EngineLoop.Step(0.1f);
             }
             Assert.True(done());
-        }
-
-        [Fact]
-        public void ASpokenLineIsScoredPerWordAndSubmittedWithItsShareOfMaxScore()
-        {
-            Microphone.InputFile = SpeechTests.Tone(DataPath, 1000);
-            var lesson = Start();
-
-            Until(() => _replies.Count == 1);
-            Assert.Same(_line, _lips.audioClip);
-            Assert.Equal(new[] { "good morning sir", "good", "morning", "sir" }, _replies[0].Select(r => r.phrase));
-            int total = int.Parse(_replies[0][0].totalScore);
-            Assert.InRange(total, 40, 69);
-            var panel = UnityEngine.Object.FindObjectOfType<DialogueWidget>();
-            Assert.Equal("[35380a]Good[-] [35380a]morning,[-] [35380a]sir![-]", panel.DialogueText);
-            panel.SubmitClick();
-            Frames(2);
-
-            Assert.Equal(10 * total / 100, _asr.Score);
-            Assert.Equal(_asr.Score, lesson.CurrentScore);
-            Assert.True(_finished);
         }
 
         [Fact]

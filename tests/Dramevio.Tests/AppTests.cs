@@ -36,6 +36,7 @@ namespace Dramevio.Tests
         public override void Dispose()
         {
             HttpClient.DefaultProxy = _proxy;
+            Microphone.Device = Microphone.InputFile = null;
             _server.Dispose();
             base.Dispose();
         }
@@ -205,12 +206,12 @@ namespace Dramevio.Tests
         }
 
         [Fact]
-        public void ALessonsQuizIsAnsweredItsScoreShowsOnTheResultPanelItsReportIsKeptAndTheNextSyncUploadsItAsTheLobbysProgress()
+        public void ALessonsQuizAndSpokenLineAreScoredTheResultPanelShowsTheTotalItsReportIsKeptAndTheNextSyncUploadsIt()
         {
             Start();
             UntilLogin();
             Do("call LoginWidget.LoginBtnClick", "type LoginWidget._loginInput anna", "type LoginWidget._passwordInput secret",
-                "call LoginWidget.SubmitBtnClick");
+                "call LoginWidget.SubmitBtnClick", "microphone " + SpeechTests.Tone(DataPath, 16384));
             Until(At<AppLobbyScene>);
             OpenPackage();
             Do("call MenuLessonViewController[Welcoming].LessonBtnClick");
@@ -222,9 +223,12 @@ namespace Dramevio.Tests
                 Do("call QuizWidgetAnswer[" + answer + "].OnPress false", "call QuizWidget.ConfirmButtonClick");
                 Frames(15);
             }
+            // Then the guest's line, spoken loud: each word comes back scored excellent.
+            Until(() => Shows("[48ad23]Good[-] [48ad23]morning,[-]"));
+            Do("call DialogueWidget.SubmitClick");
             Until(() => At<AppGameRootScene>() && UnityEngine.Object.FindObjectOfType<GameResultWidget>() != null);
-            Assert.True(Shows("50%"));
-            Assert.Equal(5, LessonManager.Reports.Single().points);
+            Assert.True(Shows("75%"));
+            Assert.Equal(15, LessonManager.Reports.Single().points);
 
             Do("call GameResultWidget.OKBtnClick");
             Until(At<AppLobbyScene>);
