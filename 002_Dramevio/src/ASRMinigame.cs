@@ -149,6 +149,9 @@ public class ASRMinigame : Minigame
 		if (_dialogState.State == AsrState.ActionState.RECORDING && _recordCoroutine != null)
 		{
 			UnitySingleton<CoroutinesManager>.Instance.StopCoroutine(_recordCoroutine);
+			App.Instance.AudioManager.MusicChannel.Source.mute = _musicMute;
+			App.Instance.AudioManager.SoundChannel.Source.mute = _soundMute;
+			_recordAudioManager.StopRecording();
 		}
 
 		if (_dialogState.State == AsrState.ActionState.PLAYBACK)
@@ -162,7 +165,11 @@ public class ASRMinigame : Minigame
 	protected override void OnMinigameStop()
 	{
 		_dialogueWidget.Hide();
-		UnitySingleton<AppNavigationService.NavigationService>.Instance.GetLoadedScene<GameUIScene>().gameHUD.SetButtonActive(HudButton.Video, true);
+		var gameScene = UnitySingleton<AppNavigationService.NavigationService>.Instance.GetLoadedScene<GameUIScene>();
+		if (gameScene)
+		{
+			gameScene.gameHUD.SetButtonActive(HudButton.Video, true);
+		}
 		_recordAudioManager.OnRecognitionSuccess -= recordAudioManager_OnRecognitionSuccess;
 		_recordAudioManager.OnRecognitionFailure -= recordAudioManager_OnRecognitionFailure;
 		_dialogState.OnStateChanged -= OnStateChanged;
@@ -409,9 +416,8 @@ public class ASRMinigame : Minigame
 				Debug.Log("<color=cyan>Word " + qasarWord + " using next grammar</color>");
 				float bestScore = float.MinValue;
 
-				// Each alternative takes the next result entry. A mismatch adds an extra
-				// zero-score colour, so coloredWords can grow longer than words. Only the first
-				// words.Length colours are used below.
+				// Each alternative takes the next result entry. A mismatch counts as a zero
+				// score for that alternative.
 				foreach (var w in wordMap[qasarWord].Values)
 				{
 					QasarResult res = qasarResult[qasarResIndex];
@@ -426,14 +432,14 @@ public class ASRMinigame : Minigame
 					}
 					else
 					{
-						coloredWords.Add(GetColorCodeFromWordScore(0));
+						bestScore = Math.Max(bestScore, 0);
 						Debug.LogError("Could not find \"" + words[i] + "\" in the qasar result.");
 					}
 					qasarResIndex++;
 				}
 
-				// If no alternative matched, bestScore stays at float.MinValue and the word is
-				// graded Poor.
+				// If no alternative matched, bestScore is 0 and the word is graded from a zero
+				// score.
 				coloredWords.Add(GetColorCodeFromWordScore(bestScore*0.01f));
 			}
 			else
