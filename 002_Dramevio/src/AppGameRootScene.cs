@@ -150,8 +150,8 @@ public class AppGameRootScene : HKAppScene
             var userStars = Mathf.Min(_lessonData.StarsCount +
                                       (completePercent >= 50f ? 1 : 0), _lessonData.MaxStarsCount);
 
-            // starsEarned is 1 only when a star was added and the result is still below the
-            // maximum, so a lesson already at or reaching the cap reports 0.
+            // starsEarned is 1 only when a star was added, so a lesson already at the cap
+            // reports 0.
             var report = new Dramevio.Common.Requests.Remote.LessonResultRequest.LessonReportData
             {
                 userid = Dramevio.Core.AppSettings.Instance.AuthSettings.UserID,
@@ -168,7 +168,7 @@ public class AppGameRootScene : HKAppScene
                 points = scenario.CurrentScore,
                 maxpoints = scenario.MaxScore,
                 stars = userStars,
-                starsEarned = (userStars >= _lessonData.MaxStarsCount || completePercent < 50f) ? 0 : 1,
+                starsEarned = (userStars <= _lessonData.StarsCount || completePercent < 50f) ? 0 : 1,
                 lessontime = scenario.EndTime - scenario.StartTime,
                 outroscore = Mathf.FloorToInt(completePercent),
                 asrDiff = "0",
