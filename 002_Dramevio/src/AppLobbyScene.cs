@@ -299,7 +299,7 @@ public class AppLobbyScene : HKAppScene
 		UserDashboardDataReceiver userDashboardReceiver = ((_lobbyUI.Dashboard.DatesFilter == DatesFilterState.ThisWeek) ? new UserDashboardDataReceiver(ReportType.Weekly, featureId.ToInt32(0), "all", "all") : new UserDashboardDataReceiver(_lobbyUI.Dashboard.StartDate, _lobbyUI.Dashboard.EndDate, featureId.ToInt32(0), "all", "all"));
 		yield return UnitySingleton<CoroutinesManager>.Instance.StartCoroutine(DataProvider.Load(new List<IReceiver> { userDashboardReceiver }, 1f, DataLoadingType.RetryCancel, delegate(bool success)
 		{
-			if (_lobbyUI.Dashboard.DatesFilter == DatesFilterState.ThisWeek)
+			if (success && _lobbyUI.Dashboard.DatesFilter == DatesFilterState.ThisWeek)
 			{
 				_dashboardsData.Add(featureId.ToInt32(0), userDashboardReceiver.Result);
 			}
@@ -322,9 +322,9 @@ public class AppLobbyScene : HKAppScene
 		UserDashboardDataReceiver userDashboardReceiver = ((_lobbyUI.Dashboard.DatesFilter == DatesFilterState.ThisWeek) ? new UserDashboardDataReceiver(ReportType.Weekly, featureId.ToInt32(0), packageId, "all") : new UserDashboardDataReceiver(_lobbyUI.Dashboard.StartDate, _lobbyUI.Dashboard.EndDate, featureId.ToInt32(0), packageId, "all"));
 		yield return UnitySingleton<CoroutinesManager>.Instance.StartCoroutine(DataProvider.Load(new List<IReceiver> { userDashboardReceiver }, 1f, DataLoadingType.RetryCancel, delegate(bool success)
 		{
-			if (_lobbyUI.Dashboard.DatesFilter == DatesFilterState.ThisWeek)
+			if (success && _lobbyUI.Dashboard.DatesFilter == DatesFilterState.ThisWeek)
 			{
-				_packagesDashboardsData.Add(packageId, userDashboardReceiver.Result);
+				_packagesDashboardsData.Add(featureId + "_" + packageId, userDashboardReceiver.Result);
 			}
 			isSuccess = success;
 		}, showErrors: false));
@@ -361,13 +361,13 @@ public class AppLobbyScene : HKAppScene
 		string currentPackegeId = _lobbyUI.Dashboard.CurrentPackegeId;
 		if (_lobbyUI.Dashboard.DatesFilter == DatesFilterState.ThisWeek)
 		{
-			if (!_packagesDashboardsData.ContainsKey(newPackage) && newPackage != "0")
+			if (!_packagesDashboardsData.ContainsKey(currentFeatureId + "_" + newPackage) && newPackage != "0")
 			{
 				UnitySingleton<CoroutinesManager>.Instance.StartCoroutine(UpdateDashboardByPackage(currentFeatureId, newPackage));
 			}
 			else if (newPackage != "0")
 			{
-				_lobbyUI.Dashboard.UpdatePackageInfo(_packagesDashboardsData[newPackage]);
+				_lobbyUI.Dashboard.UpdatePackageInfo(_packagesDashboardsData[currentFeatureId + "_" + newPackage]);
 			}
 			else
 			{
