@@ -118,7 +118,7 @@ public class ApplicationUpdateService
             var url = GetUrl(versionInfo);
             Debug.Log("Loading and Installing update from: " + url);
             
-            ApplicationUpdaterNative.Instance.InstallUpdate(TempUpdateFilePath);
+            ApplicationUpdaterNative.Instance.InstallUpdate(url);
             yield break;
         }
     }
