@@ -27,6 +27,8 @@ public class CardsSelectMinigame : Minigame
 
 	private UIAtlas _atlas;
 
+	private readonly HashSet<CardsSelectAnswer> _scoredAnswers = new HashSet<CardsSelectAnswer>();
+
 	protected override void OnMinigameInit()
 	{
 		var widgetController = FindObjectOfType<CardsSelectWidgetController>();
@@ -50,7 +52,7 @@ public class CardsSelectMinigame : Minigame
 		// Integer division means the shares can add up to less than maxScore. For example,
 		// maxScore 10 with 3 right cards gives 3 each, so 9 in total. With no right cards this
 		// divides by zero.
-		Score += answer.IsRight ? maxScore/rightAnswersCount : 0;
+		Score += answer.IsRight && _scoredAnswers.Add(answer) ? maxScore/rightAnswersCount : 0;
 
 		if (rightAnswersCount == Answers.Count(x => x.IsDone))
 		{
