@@ -97,14 +97,13 @@ public class CurtainsMinigame : Minigame
 		_rightSpeedSumm = 0f;
 		_rightSpeedCount = 0;
 		_curtainsPlane = new Plane(_leftCurtainSurfaceProperty.goBehaviour.transform.forward, _leftCurtainSurfaceProperty.goBehaviour.transform.position);
-		// Width is the collider's world Z extent multiplied again by local Z scale, so it differs
-		// from the bounds whenever that scale is not 1.
-		_leftCurtainWidth = _leftCurtainSurfaceProperty.GetComponent<Collider>().bounds.size.z * _leftCurtainSurfaceProperty.transform.localScale.z;
+		// Width is the collider's world Z extent, already including the object's scale.
+		_leftCurtainWidth = _leftCurtainSurfaceProperty.GetComponent<Collider>().bounds.size.z;
 		// Left curtain opens as the rod moves toward +Z; its reachable limit is held back from
 		// bounds.max by the blocked share of the width.
 		_leftCurtLeftBorder = _leftCurtainSurfaceProperty.GetComponent<Collider>().bounds.max.z - _leftCurtainWidth*_blockedArea;
 		_leftCurnRightBodred = _leftCurtainSurfaceProperty.GetComponent<Collider>().bounds.min.z;
-		_rightCurtainWidth = _rightCurtainSurfaceProperty.GetComponent<Collider>().bounds.size.z * _rightCurtainSurfaceProperty.transform.localScale.z;
+		_rightCurtainWidth = _rightCurtainSurfaceProperty.GetComponent<Collider>().bounds.size.z;
 		_rightCurnLeftBodred = _rightCurtainSurfaceProperty.GetComponent<Collider>().bounds.max.z;
 		// Right curtain mirrors the left: it opens toward -Z, with the limit raised from
 		// bounds.min by the same blocked share.
