@@ -107,7 +107,7 @@ public class DoorController : MonoBehaviour
             int forwardSign = preferences.leftToRightOpen ? 1 : -1;
             // Each pixel of drag moves the target by 1% of the range; e.g. a 20 px drag adds 0.2,
             // flipped in sign when the door opens right to left.
-            float percent = Mathf.Clamp(CurrentState + gesture.deltaPosition.x * 0.01f * forwardSign, 0, 1);
+            float percent = Mathf.Clamp(TargetState + gesture.deltaPosition.x * 0.01f * forwardSign, 0, 1);
             SetStateSoft(percent);
         }
     }
