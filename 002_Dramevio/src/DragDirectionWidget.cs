@@ -98,7 +98,14 @@ public class DragDirectionWidget : Widget
     public void Show()
     {
         UIFollow.enabled = true;
-        StartCoroutine(Activate());
+        if (gameObject.activeInHierarchy)
+        {
+            StartCoroutine(Activate());
+        }
+        else
+        {
+            NGUITools.SetActive(gameObject, true);
+        }
     }
 
     /// <summary>
