@@ -44,7 +44,7 @@ namespace Dramevio.ASR
         static void ConvertAndWrite(FileStream fileStream, AudioClip clip)
         {
 
-            var samples = new float[clip.samples];
+            var samples = new float[clip.samples * clip.channels];
 
             clip.GetData(samples, 0);
 
