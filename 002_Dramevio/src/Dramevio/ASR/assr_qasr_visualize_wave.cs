@@ -318,7 +318,7 @@ namespace Dramevio.ASR
                         packetReceiver.Append(Encoding.UTF8.GetString(recievedBytes, 0, bytesRead));
                         Debug.Log(String.Format("Received {0} bytes", bytesRead));
 
-                    } while (bytesRead > 0 && bytesRead == RECIEVE_PACKET_SIZE);
+                    } while (bytesRead > 0 && packetReceiver.ToString().Contains("]]") == false);
                 }
                 catch (Exception ex)
                 {
@@ -348,7 +348,8 @@ namespace Dramevio.ASR
             {
                 string arrString = v.Replace("[", string.Empty).Replace("]", string.Empty);
                 string[] splitStringArray = arrString.Split(_COMMA_CHAR);
-                results.Add(new QasarResult(splitStringArray[0], splitStringArray[1], splitStringArray[2], splitStringArray[3], splitStringArray[4], splitStringArray[5], splitStringArray[6], splitStringArray[7]));
+                int extra = Math.Max(0, splitStringArray.Length - 8);
+                results.Add(new QasarResult(string.Join(",", splitStringArray, 0, extra + 1), splitStringArray[extra + 1], splitStringArray[extra + 2], splitStringArray[extra + 3], splitStringArray[extra + 4], splitStringArray[extra + 5], splitStringArray[extra + 6], splitStringArray[extra + 7]));
             }
 
             return results;
