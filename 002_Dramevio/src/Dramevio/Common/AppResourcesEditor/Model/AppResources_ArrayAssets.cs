@@ -37,6 +37,7 @@ namespace Dramevio.Common.AppResourcesEditor.Model
             currHash = source.currHash;
             prevHash = source.prevHash;
             version = source.version;
+            IsConflicted = source.IsConflicted;
         }
 
         public bool IsModified
@@ -165,6 +166,11 @@ namespace Dramevio.Common.AppResourcesEditor.Model
 
         private AppResourcesDictionary(AppResourcesDictionary source) : this()
         {
+            foreach(var entry in source.resources)
+            {
+                resources.Add(entry.Key, (AppResourceData)entry.Value.Clone());
+            }
+            IsMissing = source.IsMissing;
         }
 
         [JsonIgnore]
@@ -199,6 +205,11 @@ namespace Dramevio.Common.AppResourcesEditor.Model
         private AppResourcesArray(AppResourcesArray source) : this()
         {
             asset = source.asset;
+            foreach(var res in source.resources)
+            {
+                resources.Add((AppResourceData)res.Clone());
+            }
+            IsMissing = source.IsMissing;
         }
 		
 		#endregion
