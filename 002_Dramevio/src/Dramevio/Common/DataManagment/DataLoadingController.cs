@@ -65,7 +65,10 @@ namespace Dramevio.Common.DataManagment
         {
             // Held weakly so the static list does not keep finished controllers alive; StopAll
             // uses it to reach every live instance.
-            _loaders.Add(new WeakReference(this));
+            lock (_loaders)
+            {
+                _loaders.Add(new WeakReference(this));
+            }
             _receiversToLoad = new Queue<IReceiver>(receivers);
             _receiversToRegister = new List<IReceiver>();
             _receiversToReload = new List<IReceiver>();
@@ -92,17 +95,20 @@ namespace Dramevio.Common.DataManagment
         /// </summary>
         public static void StopAll()
         {
-            foreach (WeakReference reference in _loaders)
+            lock (_loaders)
             {
-                DataLoadingController controller = reference.Target as DataLoadingController;
-
-                if (controller != null)
+                foreach (WeakReference reference in _loaders)
                 {
-                    controller.Interrupt();
-                }
-            }
+                    DataLoadingController controller = reference.Target as DataLoadingController;
 
-            _loaders.Clear();
+                    if (controller != null)
+                    {
+                        controller.Interrupt();
+                    }
+                }
+
+                _loaders.Clear();
+            }
         }
 
         /// <summary>
@@ -120,11 +126,14 @@ namespace Dramevio.Common.DataManagment
         {
             // Also prunes entries whose targets are already collected, along with this instance's
             // own entry.
-            var list = _loaders.Where(t => t.IsAlive && t.Target == this || !t.IsAlive).ToList();
-
-            foreach (var weakReference in list)
+            lock (_loaders)
             {
-                _loaders.Remove(weakReference);
+                var list = _loaders.Where(t => t.IsAlive && t.Target == this || !t.IsAlive).ToList();
+
+                foreach (var weakReference in list)
+                {
+                    _loaders.Remove(weakReference);
+                }
             }
         }
 
