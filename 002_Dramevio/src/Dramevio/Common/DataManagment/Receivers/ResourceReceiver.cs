@@ -191,6 +191,12 @@ namespace Dramevio.Common.DataManagment.Receivers
             yield return new WaitForEndOfFrame();
 
             AssetBundle bundle = bundleRequest.assetBundle;
+            if (bundle == null)
+            {
+                if (_request != null || _state == State.FromStreamingAssets)
+                    FireOnReceive(false, "Can't load asset bundle from " + _descriptor.path);
+                yield break;
+            }
 
 			// A null request here means Dispose ran during the wait; the bundle is unloaded unless
 			// it came from streaming assets, which has no request.
@@ -204,7 +210,14 @@ namespace Dramevio.Common.DataManagment.Receivers
             // "Cat".
             if (filename.Contains("."))
                 filename = filename.Substring(0, filename.LastIndexOf('.'));
-            filename = GetAppropriateAssetName(filename, bundle);
+            string assetName = GetAppropriateAssetName(filename, bundle);
+            if (assetName == null)
+            {
+                bundle.Unload(true);
+                FireOnReceive(false, "Can't load " + filename + " from " + _descriptor.path);
+                yield break;
+            }
+            filename = assetName;
             AssetBundleRequest request = bundle.LoadAssetAsync<GameObject>(filename);
 
             yield return request;
