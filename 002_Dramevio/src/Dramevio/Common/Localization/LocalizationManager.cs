@@ -134,10 +134,9 @@ namespace Dramevio.Common.Localization
             else
             {
                 // Rebuilds from scratch. Distinct only removes identical key/value pairs. If one
-                // key has two different values across dictionaries, ToDictionary throws
-                // ArgumentException.
+                // key has two different values across dictionaries, the later value wins.
                 _current = _loadedDictionaries.Where(
-                    dict => (dictionaryIds.Contains(dict.Key.Id) || _commonDictionaries.Contains(dict.Key.Id)) && dict.Key.Lang == lang).SelectMany(dict => dict.Value).Distinct().ToDictionary(dict => dict.Key, dict => dict.Value);
+                    dict => (dictionaryIds.Contains(dict.Key.Id) || _commonDictionaries.Contains(dict.Key.Id)) && dict.Key.Lang == lang).SelectMany(dict => dict.Value).Distinct().GroupBy(dict => dict.Key).ToDictionary(group => group.Key, group => group.Last().Value);
             }
         }
         
