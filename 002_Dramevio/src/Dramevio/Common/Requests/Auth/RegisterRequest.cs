@@ -16,10 +16,10 @@ namespace Dramevio.Common.Requests.Auth
             string encodedEmail = string.Empty;
             if(!string.IsNullOrEmpty(email))
             {
-                encodedEmail = "&Email=" + email;
+                encodedEmail = "&Email=" + Uri.EscapeDataString(email);
             }
 
-            RequestUrl = string.Format(apiHost + _REGISTER_URL_FORMAT + encodedEmail, username, password, spid, UnityEngine.Random.Range(0, int.MaxValue));
+            RequestUrl = string.Format(apiHost + _REGISTER_URL_FORMAT + encodedEmail, Uri.EscapeDataString(username), Uri.EscapeDataString(password), spid, UnityEngine.Random.Range(0, int.MaxValue));
         }
     }
 }
