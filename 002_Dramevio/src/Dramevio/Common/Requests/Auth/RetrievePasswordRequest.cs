@@ -12,7 +12,7 @@ namespace Dramevio.Common.Requests.Auth
         public RetrievePasswordRequest(string apiHost, string mail)
             : base(string.Empty)
         {
-            RequestUrl = string.Format(apiHost + _RESET_URL_FORMAT, mail);
+            RequestUrl = string.Format(apiHost + _RESET_URL_FORMAT, System.Uri.EscapeDataString(mail));
         }
     }
 
