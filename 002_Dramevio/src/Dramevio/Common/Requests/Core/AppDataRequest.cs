@@ -132,14 +132,17 @@ namespace Dramevio.Common.Requests.Core
 
 			RequestImpl = request;
 			
-			var currentJavaObject = new AndroidJavaObject("java.lang.System");
+			if (Application.platform == RuntimePlatform.Android)
+			{
+				var currentJavaObject = new AndroidJavaClass("java.lang.System");
 
-			string proxyHost = currentJavaObject.CallStatic<string>("getProperty", "http.proxyHost");
-			string proxyPort = currentJavaObject.CallStatic <string>("getProperty", "http.proxyPort");
+				string proxyHost = currentJavaObject.CallStatic<string>("getProperty", "http.proxyHost");
+				string proxyPort = currentJavaObject.CallStatic <string>("getProperty", "http.proxyPort");
 
-			if (!string.IsNullOrEmpty (proxyHost) && !string.IsNullOrEmpty (proxyPort)) {
-				var proxy = new System.Net.WebProxy(proxyHost, int.Parse (proxyPort));
-				RequestImpl.Proxy = new HTTPProxy(proxy.Address);
+				if (!string.IsNullOrEmpty (proxyHost) && !string.IsNullOrEmpty (proxyPort)) {
+					var proxy = new System.Net.WebProxy(proxyHost, int.Parse (proxyPort));
+					RequestImpl.Proxy = new HTTPProxy(proxy.Address);
+				}
 			}
 			
 			if (method == HTTPMethods.Post)
@@ -181,7 +184,7 @@ namespace Dramevio.Common.Requests.Core
 				else
 				{
 					Debug.Log(
-						string.Format(@"<color=blue>{0} successfully executed</color>", RequestUrl));
+						string.Format(@"<color=blue>{0} successfully executed</color>", new Uri(RequestUrl).GetLeftPart(UriPartial.Path)));
 
 					try
 					{
