@@ -37,7 +37,7 @@ namespace Dramevio.Common.Requests.Dashboard
 
 			string dateStart = string.Format("{0}-{1}-{2}", dateStartDt.Year, dateStartDt.Month, dateStartDt.Day);
 			string dateEnd = string.Format("{0}-{1}-{2}", dateEndDt.Year, dateEndDt.Month, dateEndDt.Day);
-			string gmt = string.Format("GMT{0:zzz}", DateTime.UtcNow);
+			string gmt = string.Format("GMT{0:zzz}", DateTime.Now);
 			Debug.Log("dateStart " + dateStart);
 			Debug.Log("dateEnd " + dateEnd);
 			Debug.Log("gmt" + gmt);
@@ -50,7 +50,7 @@ namespace Dramevio.Common.Requests.Dashboard
 			string reportType = "history";
 			string dateStart = string.Format("{0}-{1}-{2}", startDate.Year, startDate.Month, startDate.Day);
 			string dateEnd = string.Format("{0}-{1}-{2}", endDate.Year, endDate.Month, endDate.Day);
-			string gmt = string.Format("GMT{0:zzz}", DateTime.UtcNow);
+			string gmt = string.Format("GMT{0:zzz}", DateTime.Now);
 			RequestUrl = string.Format(apiHost + _USER_DASHBOARD_URL_FORMAT, dateStart, dateEnd, packageId, categoryId, lang, gmt, featureId, spid, reportType, userId);
 		}
 
