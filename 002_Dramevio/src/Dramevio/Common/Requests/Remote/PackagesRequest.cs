@@ -17,14 +17,13 @@ namespace Dramevio.Common.Requests.Remote
 
         public override Dictionary<string, string> CollectGetArgs()
         {
-            // Builds "1,2," and then trims the trailing comma; with no ids ids.Length - 1 is -1
-            // and Substring throws.
+            // Builds "1,2," and then trims the trailing comma; with no ids the value is empty.
             var ids = _featureIds.Aggregate(string.Empty, (acc, id) => acc + id + ',');
             return new Dictionary<string, string>
             {
                 {"packagesByFeaturesTimestamp", _timestamp.ToString()},
                 {"useDeepNesting", "true"},
-                {"featureIds", ids.Substring(0, ids.Length - 1)}
+                {"featureIds", ids.TrimEnd(',')}
             };
         }
 
