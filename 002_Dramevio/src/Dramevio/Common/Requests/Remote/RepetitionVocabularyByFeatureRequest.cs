@@ -17,12 +17,12 @@ namespace Dramevio.Common.Requests.Remote
 
         public override Dictionary<string, string> CollectGetArgs()
         {
-            // The trailing comma is trimmed; with no ids Substring gets a length of -1 and throws.
+            // The trailing comma is trimmed; with no ids the value is left empty.
             var ids = _featureIds.Aggregate(string.Empty, (acc, id) => acc + id + ',');
             return new Dictionary<string, string>(1)
             {
                 {"repetitionVocabularyTimestamp", _timestamp.ToString()},
-                {"featureIds", ids.Substring(0, ids.Length - 1)}
+                {"featureIds", ids.Length > 0 ? ids.Substring(0, ids.Length - 1) : ids}
             };
         }
 
