@@ -46,14 +46,14 @@ namespace Dramevio.Common.Resources
                     {
                         object targetVal = targetProperty.GetValue(this.targetComp, null);
                         object srcVal = sourceProperty.GetValue(this._sourceComp, null);
-                        // A null current value here throws, since Equals is called on it.
-                        if (!srcVal.Equals(this.prevValue))
+                        // A null current value counts as a change from the baseline.
+                        if (!object.Equals(srcVal, this.prevValue))
                         {
                             object newSrcVal = sourceProperty.GetValue(this._sourceComp, null);
                             targetProperty.SetValue(this.targetComp, newSrcVal, null);
                             this.prevValue = newSrcVal;
                         }
-                        else if (!targetVal.Equals(this.prevValue))
+                        else if (!object.Equals(targetVal, this.prevValue))
                         {
                             object newTargetVal = targetProperty.GetValue(this.targetComp, null);
                             sourceProperty.SetValue(this._sourceComp, newTargetVal, null);
