@@ -54,30 +54,34 @@ namespace Dramevio.Core
             if (!Paused)
             {
                 _lock = true;
-                foreach (Action action in this._actions)
+                foreach (Action action in new List<Action>(this._actions))
                 {
-                    action.Step(Time.deltaTime);
+                    if (_actions.Contains(action))
+                        action.Step(Time.deltaTime);
                 }
                 _lock = false;
+                // Finished actions are dropped only after every action has stepped this frame.
+                _actions.RemoveWhere(a => a.IsDone);
                 // Actions added during stepping join afterwards and get their first Step next
                 // frame.
                 _actions.UnionWith(_lockedAction);
                 _lockedAction.Clear();
-                // Finished actions are dropped only after every action has stepped this frame.
-                _actions.RemoveWhere(a => a.IsDone);
             }
         }
         public void RemoveAction (Action action) {
             _actions.Remove (action);
+            _lockedAction.Remove (action);
         }
         public void RemoveAllActions () {
             _actions.Clear ();
+            _lockedAction.Clear ();
         }
         //Actions' subclasses
         public void RemoveAllActionByType<T> () where T : Action {
             // Matches the exact type, so RemoveAllActionByType<MoveTo>() leaves MoveBy actions
             // running.
             _actions.RemoveWhere (a => a.GetType () == typeof (T));
+            _lockedAction.RemoveWhere (a => a.GetType () == typeof (T));
         }
     }
 }
