@@ -29,8 +29,8 @@ namespace Dramevio.Core.Audio
     }
 
     /// <summary>
-    /// Muting keeps playback running when enabled is false. The volume only goes to _targetVolume
-    /// here; Source.volume is not set.
+    /// Muting keeps playback running when enabled is false. The volume goes to both _targetVolume
+    /// and Source.volume.
     /// </summary>
     public static AudioChannel Create(string name, UnityEngine.GameObject parent, float volume = 1.0f, bool enabled = true)
     {
@@ -41,6 +41,7 @@ namespace Dramevio.Core.Audio
       channel.Source.loop = false;
       channel.Source.mute = !enabled;
       channel._targetVolume = volume;
+      channel.Source.volume = volume;
       go.transform.parent = parent.transform;
 
       return channel;
