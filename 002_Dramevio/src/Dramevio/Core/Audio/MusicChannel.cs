@@ -46,6 +46,7 @@ namespace Dramevio.Core.Audio
       // Halting the previous fader stops its fade and its finish callback from acting on the new
       // clip.
       HaltIfExists(_fader);
+      _isFadeOutStarted = false;
       Source.volume = 0f;
 
       // Fades in to the target volume, then waits for the clip tail and fades out. The track
@@ -80,6 +81,7 @@ namespace Dramevio.Core.Audio
       }
       else
       {
+        HaltIfExists(_fader);
         base.Stop(triggerFinishCallback, false);
       }
     }
