@@ -23,7 +23,9 @@ namespace Dramevio.Core {
         public override SingleAction Reverse () {
             // Reversal inverts the exponent. Rate 2 reverses with rate 0.5, turning t^2 into
             // t^0.5.
-            return EaseRateAction.Create (_other.Reverse () as ActionInterval, 1 / this.rate);
+            EaseRateAction ret = (EaseRateAction)System.Activator.CreateInstance (this.GetType ());
+            ret.InitWithAction (_other.Reverse () as ActionInterval, 1 / this.rate);
+            return ret;
         }
         public static EaseRateAction Create (ActionInterval action, float aRate) {
             EaseRateAction ret = new EaseRateAction ();
