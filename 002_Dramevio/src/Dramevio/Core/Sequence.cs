@@ -97,12 +97,13 @@ namespace Dramevio.Core
                 _actions[0].Stop();
             }
             // The previous child is finished and stopped before the next one starts, so the next
-            // one reads the finished state, such as the start position in MoveTo.
+            // one reads the finished state, such as the start position in MoveTo. When moving back
+            // to the first child, the second child is reset to its start instead.
             if (_last != found)
             {
                 if (_last != -1)
                 {
-                    _actions[_last].Update(1.0f);
+                    _actions[_last].Update(_last > found ? 0.0f : 1.0f);
                     _actions[_last].Stop();
                 }
                 _actions[found].StartWithTarget(_target);
