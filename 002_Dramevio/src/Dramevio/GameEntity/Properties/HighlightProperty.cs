@@ -25,8 +25,8 @@ namespace Dramevio.GameEntity.Properties
                 return;
             }
 
-            // A new material is added to the shared materials on each enable, so renderers collect
-            // one extra highlight material per enable.
+            // A new material is added to the shared materials on each enable, and it is removed
+            // and destroyed again on disable.
             _highlightMaterial = new Material(Shader.Find(_SHADER_NAME));
             _highlightMaterial.SetColor(_SHADER_PROPERTY_NAME, new Color(1f, 1f, 1f, 0.0f));
             foreach (var render in _renderers)
@@ -46,6 +46,25 @@ namespace Dramevio.GameEntity.Properties
         private void OnDisable()
         {
             TurnOff();
+            if (_highlightMaterial == null)
+            {
+                return;
+            }
+
+            foreach (var render in _renderers)
+            {
+                if (render == null)
+                {
+                    continue;
+                }
+
+                var materials = new List<Material>(render.sharedMaterials);
+                materials.Remove(_highlightMaterial);
+                render.sharedMaterials = materials.ToArray();
+            }
+
+            Destroy(_highlightMaterial);
+            _highlightMaterial = null;
         }
 
         public virtual void TurnOn(Color color, AnimationCurve animationCurve = null)
