@@ -234,11 +234,12 @@ namespace Dramevio.Hospitality.DataManagment
                 {
                     Debug.Log("Preview loader net error - " + error);
                 }
+                _currentPoolSize--;
             }
             else
             {
-                // A failed load clears only the receiver, so the item is requested again on a
-                // later frame.
+                // A failed load clears the receiver and frees its slot, so the item is requested
+                // again on a later frame.
                 _previewLoaders[key].receiver.Register();
                 _previewLoaders[key].preview = resourceManager.GetResourceValue<Texture2D>(key);
                 _previewLoaders[key].preview.name = key;
