@@ -170,7 +170,7 @@ namespace Dramevio.Hospitality.Lessons
                 if (group.type == Dramevio.Common.Tasks.Group.Type.Random ||
                     group.type == Dramevio.Common.Tasks.Group.Type.Branch)
                 {
-                    return scoreSum + scores.Max();
+                    return scoreSum + scores.DefaultIfEmpty().Max();
                 }
             }
 
