@@ -60,6 +60,7 @@ namespace Dramevio.LessonScenario
 
 	    protected override void OnMinigameStart()
 	    {
+		    _isCompleteShowed = false;
 		    _glassFillProperty = Glass.GOBehaviour.GetProperty<FillProperty>();
 		    _bottleDragProperty = Bottle.GOBehaviour.GetProperty<DragProperty>();
 				_bottlePourProperty = Bottle.GOBehaviour.GetProperty<PourProperty>();
