@@ -263,8 +263,8 @@ namespace Dramevio.UI.Dashboard
 		void Start()
 		{
 			// Start of the current week in UTC. DayOfWeek runs Sunday=0 to Saturday=6, so on a
-			// Wednesday (3) this adds 1-3 = -2 days and lands on Monday; on a Sunday it adds +1.
-			_startDate = System.DateTime.UtcNow.AddDays(1 - (int)System.DateTime.UtcNow.DayOfWeek);
+			// Wednesday (3) this subtracts (3+6)%7 = 2 days and lands on Monday; on a Sunday it subtracts 6.
+			_startDate = System.DateTime.UtcNow.AddDays(-(((int)System.DateTime.UtcNow.DayOfWeek + 6) % 7));
 			// The default range is seven days inclusive, Monday to Sunday, and it matches
 			// DatesFilterState.ThisWeek.
 			_endDate = _startDate.AddDays(6);
