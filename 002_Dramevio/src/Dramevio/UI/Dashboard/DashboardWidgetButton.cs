@@ -25,6 +25,8 @@ namespace Dramevio.UI.Dashboard
 
         private Collider _collider;
 
+        private bool _isActive = true;
+
         protected Color _activeColor = Color.white;
 
         protected Color _inactiveColor = Color.white;
@@ -89,6 +91,7 @@ namespace Dramevio.UI.Dashboard
 
             _collider = _collider ?? _rimSprite.GetComponent<Collider>();
             _collider.enabled = state;
+            _isActive = state;
         }
 
         /// <summary>
@@ -124,7 +127,7 @@ namespace Dramevio.UI.Dashboard
             {
                 if (isColliderAffected)
                 {
-                    _collider.enabled = !state;
+                    _collider.enabled = !state && _isActive;
                 }
             }
         }
