@@ -182,10 +182,10 @@ namespace Dramevio.UI
         //===================================
         public void HideAll()
         {
-            _welcomeScr.Hide();
-            enterScr.Hide();
+            HideWelcomeScreen();
+            HideEnterScreen();
             _registerScr.Hide();
-            _resetScr.Hide();
+            HideResetPassScreen();
         }
         #endregion
 
