@@ -70,6 +70,7 @@ namespace Dramevio.UI
 
         private UIGrid _packagesGrid;
         private Category _categoryData;
+        private int _appliedScoreOffset;
 
         #endregion
 
@@ -243,9 +244,10 @@ namespace Dramevio.UI
             IconName = category.Icon;
             Title = LocalizedStringVar.GetValue(category.Name);
             CurrentScore = category.StarsCount.ToString();
-            // The shift adds to the anchor each time, so every call from a category change moves
-            // the widget further right instead of resetting it.
-            _scoreWidget.leftAnchor.absolute += CurrentScore.Length * SCORE_OFFSET;
+            // The previously applied shift is taken back before the new one is added, so repeated
+            // calls from a category change keep the widget at the offset for the current score.
+            _scoreWidget.leftAnchor.absolute += CurrentScore.Length * SCORE_OFFSET - _appliedScoreOffset;
+            _appliedScoreOffset = CurrentScore.Length * SCORE_OFFSET;
             MaxScore = "/" + category.MaxStarsCount;
         }
 
