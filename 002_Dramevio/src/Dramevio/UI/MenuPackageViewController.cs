@@ -370,6 +370,7 @@ namespace Dramevio.UI
 
       // After this the grid reference becomes null, so the next AddLesson builds a fresh grid.
       GameObject.Destroy(LessonsPanel);
+      _lsnGrid = null;
     }
 
     public void BuyButtonClick()
