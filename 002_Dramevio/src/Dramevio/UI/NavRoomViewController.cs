@@ -157,6 +157,8 @@ namespace Dramevio.UI
             }
             _areas.Clear();
             Destroy(AreasPanel);
+            areasPanel = null;
+            _areasGrid = null;
         }
 
         public void SetAreaEnable(string key, bool state) {
