@@ -234,6 +234,13 @@ namespace Dramevio.UI
 
         private System.Collections.IEnumerator CShowAreas(RoomViewController room, float waitTime)
         {
+            if(room.AreasPanel == null)
+            {
+                yield return new WaitForSeconds(waitTime);
+                currActiveRoom.GetComponent<Collider>().enabled = true;
+                yield break;
+            }
+
             NGUITools.SetActive(room.AreasPanel, true);
             _playTween.tweenTarget = room.AreasPanel;
             TweenPosition tp = room.AreasPanel.GetComponent<TweenPosition>();
@@ -259,6 +266,12 @@ namespace Dramevio.UI
 
         private System.Collections.IEnumerator CHideAreas(RoomViewController room)
         {
+            if(room.AreasPanel == null)
+            {
+                ShowRooms();
+                yield break;
+            }
+
             _playTween.tweenTarget = room.AreasPanel;
             TweenPosition tp = room.AreasPanel.GetComponent<TweenPosition>();
             //hide areas panel
