@@ -256,7 +256,7 @@ namespace Dramevio.UI
         {
             var tools = new Dictionary<string, Transform>();
             // Throws if the open key matches no category. Duplicate tool keys make Add throw.
-            if (this.currActiveCategory != null)
+            if (this.currActiveCategory != null && this.currActiveCategory.gameObject.activeInHierarchy)
             {
                 // Built from the grid's children rather than the tools list.
                 var tList = GetCategory(this.currActiveCategory.categoryKey).ToolsGrid.GetChildList();
