@@ -53,9 +53,10 @@ public class GameMessageWidget : Widget
         Hide();
         if(_callback != null)
         {
-            _callback();
-            // Cleared after running so a second OK click cannot repeat the action.
+            Action callback = _callback;
+            // Cleared before running so a second OK click cannot repeat the action.
             _callback = null;
+            callback();
         }
     }
 }
