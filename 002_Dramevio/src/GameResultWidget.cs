@@ -95,9 +95,10 @@ public class GameResultWidget : Widget {
 		ResetStarsFilling ();
 		Hide ();
 		if (_contCallback != null) {
-			_contCallback.Invoke();
-			// Cleared after use, so each callback runs once per Show.
+			System.Action callback = _contCallback;
+			// Cleared before use, so each callback runs once per Show.
 			_contCallback = null;
+			callback.Invoke();
 		}
 	}
 
@@ -107,8 +108,9 @@ public class GameResultWidget : Widget {
 		ResetStarsFilling ();
 		Hide ();
 		if (_replCallback != null) {
-			_replCallback.Invoke();
+			System.Action callback = _replCallback;
 			_replCallback = null;
+			callback.Invoke();
 		}
 	}
 }
