@@ -155,6 +155,7 @@ public class InspectItemsWidget : Widget
 
         _currGOkey = keys[0];
 
+        _infoHolder.gameObject.SetActive(false);
         UpdateInfo(0);
     }
 
@@ -165,7 +166,7 @@ public class InspectItemsWidget : Widget
         _canvas.GetComponent<InspectWidgetCanvas>().OnCnavasDrag += Cnavas_OnDrag;
         UpdateArrows(GetNumberOfGameObject(_currGOkey));
         _camGrid = _cam.GetComponentInChildren<UIGrid>();
-        _camGrid.transform.localPosition = new Vector3(0, 0, _camGrid.transform.localPosition.z);
+        _camGrid.transform.localPosition = new Vector3(GetNumberOfGameObject(_currGOkey) * -1000, 0, _camGrid.transform.localPosition.z);
 
         for (int i = 0; i < _gosList.Count; i++)
         {
