@@ -68,6 +68,12 @@ public class MentorFBWidget : Widget
     /// </summary>
     public void Show(string text, Action callBack)
     {
+        if (_coroutine != null)
+        {
+            StopCoroutine(_coroutine);
+            _coroutine = null;
+        }
+
         Text = text;
         _widgetCallback = callBack;
         Show();
