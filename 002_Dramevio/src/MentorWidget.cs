@@ -81,6 +81,12 @@ public class MentorWidget : Widget
 
     public void Show(string text, Action callBack)
     {
+        if (_coroutine != null)
+        {
+            StopCoroutine(_coroutine);
+            _coroutine = null;
+        }
+
         Text = text;
         _widgetCallback = callBack;
         Show();
@@ -100,6 +106,12 @@ public class MentorWidget : Widget
     /// </summary>
     public void Show(string text, Action callBack, string[] spriteNames)
     {
+        if (_coroutine != null)
+        {
+            StopCoroutine(_coroutine);
+            _coroutine = null;
+        }
+
         for (int i = 0; i < _explanationsGrid.transform.childCount; i++)
         {
             Destroy(_explanationsGrid.transform.GetChild(i).gameObject);
