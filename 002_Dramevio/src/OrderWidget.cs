@@ -45,9 +45,12 @@ public class OrderWidget : Widget
 
     void OnEnable()
     {
-        // Eleven slots, matching the result capacity checked in Task_OnAreaDrop. It is recreated
-        // on every enable, so handlers keep an old array if they stored it.
-        _resKeys = new string[11];
+        // Eleven slots, matching the result capacity checked in Task_OnAreaDrop. It is created
+        // on the first enable and kept, so the current order survives a hide and show.
+        if (_resKeys == null)
+        {
+            _resKeys = new string[11];
+        }
     }
 
     /// <summary>
@@ -212,6 +215,12 @@ public class OrderWidget : Widget
 
         _originList.Clear();
         _resultList.Clear();
+
+        // The kept order goes with the cards, so a new set of cards does not report it.
+        for (int i = 0; _resKeys != null && i < _resKeys.Length; i++)
+        {
+            _resKeys[i] = string.Empty;
+        }
     }
 
     public void ShowCompleteBtn()
