@@ -62,12 +62,16 @@ public class Pin3DWidget : Widget
     }
 
     /// <summary>
-    /// Following starts at once; the object is activated only at the end of the frame.
+    /// Following starts at once; an inactive object is activated at once, otherwise activation
+    /// happens at the end of the frame.
     /// </summary>
     public override void Show()
     {
         UIFollow.enabled = true;
-        StartCoroutine(Activate());
+        if (gameObject.activeInHierarchy)
+            StartCoroutine(Activate());
+        else
+            NGUITools.SetActive(gameObject, true);
     }
     IEnumerator Activate()
     {
