@@ -80,10 +80,11 @@ public class PlayerMotor : MonoBehaviour {
 
         if (_onComplete != null)
         {
-            _onComplete();
-            // Cleared after the call; a callback that starts a new Follow has its own callback
-            // wiped here.
+            System.Action callback = _onComplete;
+            // Cleared before the call; a callback that starts a new Follow keeps its own callback
+            // intact.
             _onComplete = null;
+            callback();
         }
     }
 }
