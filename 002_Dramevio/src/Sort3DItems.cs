@@ -73,6 +73,7 @@ public class SortItems3DMinigame : Minigame
     private Timer _timer;
     private bool _itemReady;
     private List<Coroutine> _coroutines;
+    private List<GameObjectBehaviour> _thrownItems = new List<GameObjectBehaviour>();
 
     protected override void OnMinigameInit()
     {
@@ -121,6 +122,11 @@ public class SortItems3DMinigame : Minigame
             CoroutinesManager.Instance.StopCoroutine(coroutine);
         }
         _coroutines.Clear();
+        foreach (var thrownItem in _thrownItems)
+        {
+            if (thrownItem != null) DestroyImmediate(thrownItem.gameObject);
+        }
+        _thrownItems.Clear();
         if (_currentItem != null) DestroyImmediate(_currentItem.gameObject);
 
         _timer.OnTimeChanged -= Timer_OnTimeChanged;
@@ -174,6 +180,7 @@ public class SortItems3DMinigame : Minigame
             if (data.targetSurface.SurfaceProperty == draggableEventArgs.property)
             {
                 _gameUIScene.counterWidget.Text = _correctAnswers.ToString();
+                _thrownItems.Add(_currentItem);
                 var co1 = CoroutinesManager.Async(ThrowItem(_currentItem, data.targetHitPos.PointBehaviour.pointTransform));
                 var co2 = CoroutinesManager.Async(InstantiateRandomItem());
                 _coroutines.Add(co1);
@@ -260,6 +267,7 @@ public class SortItems3DMinigame : Minigame
             yield return null;
         }
 
+        _thrownItems.Remove(item);
         Destroy(item.gameObject);
     }
 
