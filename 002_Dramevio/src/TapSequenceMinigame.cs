@@ -33,6 +33,7 @@ public class TapSequenceMinigame : Minigame
         // Clamped to 1..100 so the score division below never divides by zero.
         attempts = Mathf.Clamp(attempts, 1, 100);
         _attemptsleft = attempts;
+        _currentSequense = "";
 
         // A null textProperty is treated as "no display", and every use of it is guarded.
         if (textProperty != null)
