@@ -116,8 +116,16 @@ public class TensionWidget : Widget
     public void Show()
     {
         UIFollow.enabled = true;
-        // Activation is deferred to the end of the current frame.
-        StartCoroutine(Activate());
+        // An inactive object cannot run coroutines, so it is activated at once; otherwise activation
+        // is deferred to the end of the current frame.
+        if (!gameObject.activeInHierarchy)
+        {
+            NGUITools.SetActive(gameObject, true);
+        }
+        else
+        {
+            StartCoroutine(Activate());
+        }
     }
 
     private System.Collections.IEnumerator Activate()
