@@ -11,6 +11,8 @@ public class TooltipWidget : Widget
     [SerializeField]
     private UIFollowTarget _uiFollow;
 
+    private Transform _positionTarget;
+
     public Camera GameCamera
     {
         get
@@ -63,6 +65,14 @@ public class TooltipWidget : Widget
         }
     }
 
+    private void OnDestroy()
+    {
+        if (_positionTarget)
+        {
+            Destroy(_positionTarget.gameObject);
+        }
+    }
+
     private void OnEnable()
     {
         UIFollow.uiCamera = UnitySingleton<Dramevio.UI.HKGameUIManager>.Instance.UICamera.GetComponent<Camera>();
@@ -93,9 +103,14 @@ public class TooltipWidget : Widget
 
     public void Show(Vector3 position, float rotation, string text)
     {
-        // A fixed world point still needs a Transform to follow, so a new GameObject is created on
-        // every call.
-        Transform target = new GameObject().transform;
+        // A fixed world point still needs a Transform to follow, so a GameObject is created on the
+        // first call and reused afterwards.
+        if (!_positionTarget)
+        {
+            _positionTarget = new GameObject().transform;
+        }
+
+        Transform target = _positionTarget;
         target.position = position;
         Show(target, rotation, text);
     }
