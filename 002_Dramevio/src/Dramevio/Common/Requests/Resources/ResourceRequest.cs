@@ -184,16 +184,19 @@ namespace Dramevio.Common.Requests.Resources
 			InitializeRequestImpl();
 
 			// Reads the JVM proxy properties, which needs Android's Java bridge.
-			var javaSystem = new AndroidJavaObject("java.lang.System");
-			var proxyHost = javaSystem.CallStatic<string>("getProperty", "http.proxyHost");
-			var proxyPort = javaSystem.CallStatic<string>("getProperty", "http.proxyPort");
+			if (Application.platform == RuntimePlatform.Android)
+			{
+				var javaSystem = new AndroidJavaClass("java.lang.System");
+				var proxyHost = javaSystem.CallStatic<string>("getProperty", "http.proxyHost");
+				var proxyPort = javaSystem.CallStatic<string>("getProperty", "http.proxyPort");
 
-		    if (!string.IsNullOrEmpty(proxyHost) && !string.IsNullOrEmpty(proxyPort))
-		    {
-                // int.Parse throws on a port that is not numeric.
-                var systemWebProxy = new WebProxy(proxyHost, int.Parse(proxyPort));
-                RequestImpl.Proxy = new HTTPProxy(systemWebProxy.Address);
-            }
+				if (!string.IsNullOrEmpty(proxyHost) && !string.IsNullOrEmpty(proxyPort))
+				{
+					// int.Parse throws on a port that is not numeric.
+					var systemWebProxy = new WebProxy(proxyHost, int.Parse(proxyPort));
+					RequestImpl.Proxy = new HTTPProxy(systemWebProxy.Address);
+				}
+			}
 
             yield return CoroutinesManager.Async(RequestImpl.Send());
 		}
