@@ -22,7 +22,7 @@ namespace Dramevio.Common.Requests.Remote
 			                    	{
 										{"categoriesByFeaturesTimestamp", _timestamp.ToString()},
 			                    		{"useDeepNesting", "true"},
-				                        {"featureIds", ids.Substring(0, ids.Length - 1)}
+				                        {"featureIds", ids.TrimEnd(',')}
 			                    	};
 
 			return getParameters;
