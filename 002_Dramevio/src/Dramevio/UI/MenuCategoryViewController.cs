@@ -526,9 +526,10 @@ namespace Dramevio.UI
 
             _packageViewControllers.Clear();
 
-            // The panel field still refers to the destroyed object. A later AddPackage rebuilds it
-            // because a destroyed grid tests as false.
+            // The panel field still refers to the destroyed object. The grid is cleared, so a later
+            // AddPackage rebuilds it, also in this frame.
             Destroy(PackagesPanel);
+            _packagesGrid = null;
         }
 
         #endregion
