@@ -209,6 +209,8 @@ namespace Dramevio.UI
 			}
 			_areas.Clear();
 			Destroy(AreasPanel);
+			areasPanel = null;
+			_areasGrid = null;
 		}
 
 		#endregion
