@@ -187,6 +187,12 @@ namespace Dramevio.UI
         /// active room's collider is enabled, so it cannot be clicked mid-animation.
         /// </summary>
         IEnumerator CShowAreas(NavRoomViewController room, float waitTime) {
+            if (room.AreasPanel == null) {
+                yield return new WaitForSeconds(waitTime);
+                currActiveRoom.GetComponent<Collider>().enabled = true;
+                yield break;
+            }
+
             NGUITools.SetActive(room.AreasPanel, true);
             _playTween.tweenTarget = room.AreasPanel;
             TweenPosition tp = room.AreasPanel.GetComponent<TweenPosition>();
@@ -202,6 +208,11 @@ namespace Dramevio.UI
         /// has passed. The areas panel itself is not deactivated here.
         /// </summary>
         IEnumerator CHideAreas(NavRoomViewController room) {
+            if (room.AreasPanel == null) {
+                ShowRooms();
+                yield break;
+            }
+
             _playTween.tweenTarget = room.AreasPanel;
             _playTween.Play(false);
             yield return new WaitForSeconds(_playTween.tweenTarget.GetComponent<TweenPosition>().duration);
