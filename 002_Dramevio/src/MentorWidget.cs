@@ -70,6 +70,8 @@ public class MentorWidget : Widget
         }
 
         _coroutine = CShow(time);
+        // A hidden widget cannot run the coroutine, so it is activated first.
+        NGUITools.SetActive(gameObject, true);
         StartCoroutine(_coroutine);
     }
 
