@@ -112,6 +112,23 @@ namespace Dramevio.Tests
         }
 
         [Fact]
+        public void StoppedWhileRecordingTheMinigameEndsTheRecordingAndGivesTheSoundBack()
+        {
+            var audio = App.Instance.AudioManager;
+            Start();
+
+            Until(() => Microphone.IsRecording(string.Empty));
+            Assert.True(audio.MusicChannel.Source.mute);
+            _asr.OnDebugFinishWrong();
+            Frames(2);
+
+            Assert.False(Microphone.IsRecording(string.Empty));
+            Assert.False(audio.MusicChannel.Source.mute);
+            Assert.False(audio.SoundChannel.Source.mute);
+            Assert.True(_finished);
+        }
+
+        [Fact]
         public void ARefusedConnectionOffersRetryAndContinueEndsWithNoScore()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);

@@ -71,6 +71,22 @@ namespace Dramevio.Tests
         }
 
         [Fact]
+        public void ACallbackThatRemovesAllActionsAlsoDropsTheOneItJustAdded()
+        {
+            GameObject target;
+            var manager = Manager(out target);
+            manager.AddAction(Sequence.Create(MoveBy.Create(0.1f, Vector3.zero), CallFunc.Create(() =>
+            {
+                manager.AddAction(MoveBy.Create(1f, new Vector3(1, 0, 0)), target);
+                manager.RemoveAllActions();
+            })), new GameObject("other"));
+
+            Frames(12);
+            Assert.Equal(0f, target.transform.localPosition.x);
+            Assert.Equal(0, manager._ActionCount);
+        }
+
+        [Fact]
         public void FadeNeedsATransparentTarget()
         {
             var plain = new GameObject("plain");

@@ -61,6 +61,11 @@ namespace Dramevio.Tests
             ResourceManager.Instance.UpdateAllBindings();
             Assert.Equal("ตกลง", label.text);
             Assert.Equal("no-such-key", LocalizationManager.GetString("no-such-key"));
+
+            // A lesson's dictionary may give a common key its own text.
+            manager.UpdateDictionary("th_TH", "lesson", new Dictionary<string, string> { { "ok", "Okay" } });
+            manager.UpdateCurrentSet("th_TH", new List<string> { "lesson" });
+            Assert.Equal("Okay", CommonLocalization.Ok);
         }
 
         [Fact]

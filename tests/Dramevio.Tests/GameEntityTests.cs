@@ -196,6 +196,13 @@ namespace Dramevio.Tests
             Assert.True(done);
             AssertNear(view.position, player.transform.position);
             Assert.True(Quaternion.Angle(view.rotation, player.transform.rotation) < 0.01f);
+
+            // A callback may go on to another move, which calls back in its turn.
+            var door = new GameObject("door").transform;
+            bool back = false;
+            player.Follow(door, () => player.Follow(view, () => back = true));
+            Frames(23);
+            Assert.True(back);
         }
     }
 }

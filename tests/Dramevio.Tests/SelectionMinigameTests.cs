@@ -271,6 +271,7 @@ namespace Dramevio.Tests
             turn("mud");
             Frames(25);
             turn("soap");
+            turn("soap");
             turn("towel");
             Frames(22);
 
