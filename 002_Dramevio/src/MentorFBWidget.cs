@@ -54,6 +54,8 @@ public class MentorFBWidget : Widget
         }
 
         _coroutine = CShow(time);
+        // A hidden widget cannot run the coroutine, so it is activated first.
+        NGUITools.SetActive(gameObject, true);
         StartCoroutine(_coroutine);
     }
 
@@ -68,6 +70,12 @@ public class MentorFBWidget : Widget
     /// </summary>
     public void Show(string text, Action callBack)
     {
+        if (_coroutine != null)
+        {
+            StopCoroutine(_coroutine);
+            _coroutine = null;
+        }
+
         Text = text;
         _widgetCallback = callBack;
         Show();

@@ -70,6 +70,8 @@ public class MentorWidget : Widget
         }
 
         _coroutine = CShow(time);
+        // A hidden widget cannot run the coroutine, so it is activated first.
+        NGUITools.SetActive(gameObject, true);
         StartCoroutine(_coroutine);
     }
 
@@ -81,6 +83,12 @@ public class MentorWidget : Widget
 
     public void Show(string text, Action callBack)
     {
+        if (_coroutine != null)
+        {
+            StopCoroutine(_coroutine);
+            _coroutine = null;
+        }
+
         Text = text;
         _widgetCallback = callBack;
         Show();
@@ -100,6 +108,12 @@ public class MentorWidget : Widget
     /// </summary>
     public void Show(string text, Action callBack, string[] spriteNames)
     {
+        if (_coroutine != null)
+        {
+            StopCoroutine(_coroutine);
+            _coroutine = null;
+        }
+
         for (int i = 0; i < _explanationsGrid.transform.childCount; i++)
         {
             Destroy(_explanationsGrid.transform.GetChild(i).gameObject);
