@@ -83,8 +83,8 @@ public class SelectActionWidget : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		// Init runs before Clear, so the buttons found under the widget at start are destroyed.
-		// Buttons made by AddAction are not put in actions, so Clear leaves them.
+		// Init runs before Clear, so the buttons found under the widget at start and the two
+		// made by Init are destroyed.
 		Init();
 		Clear();
 	}
@@ -120,6 +120,7 @@ public class SelectActionWidget : MonoBehaviour {
 		actionBtn.SpriteKey = spriteKey;
 		actionBtn.Text = text;
 		actionBtn.OnSelected += btn_OnSelected;
+		actions.Add(actionBtn);
 	}
 
 	public void Clear()

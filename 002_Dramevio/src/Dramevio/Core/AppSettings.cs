@@ -8,6 +8,7 @@ using Dramevio.Social;
 using Dramevio.Common.Requests;
 using Newtonsoft.Json;
 using UnityEngine.SceneManagement;
+using System.Security.Cryptography;
 
 namespace Dramevio.Core
 {
@@ -527,9 +528,21 @@ namespace Dramevio.Core
                 {
                     return _password;
                 }
+                // Only a salted digest is kept, never the password itself: nothing reads it back,
+                // IsUserReady only asks whether a password was remembered.
                 set
                 {
-                    _password = value;
+                    if (string.IsNullOrEmpty(value))
+                    {
+                        _password = value;
+                    }
+                    else
+                    {
+                        using (var digest = new Rfc2898DeriveBytes(value, 16, 10000, HashAlgorithmName.SHA256))
+                        {
+                            _password = Convert.ToBase64String(digest.Salt.Concat(digest.GetBytes(32)).ToArray());
+                        }
+                    }
                     Save();
                 }
             }

@@ -21,7 +21,7 @@ namespace Dramevio.UI
         }
 
         /// <summary>
-        /// Replaces the pin's click handler and activates it.
+        /// Sets the pin's text and position, replaces its click handler and activates it.
         /// </summary>
         public void Show(string text, Vector3 worldPos, Action clickHandler)
         {
@@ -30,6 +30,8 @@ namespace Dramevio.UI
                 _pin = ShowInstance();
             }
 
+            _pin.Text = text;
+            _pin.transform.position = worldPos;
             _pin.OnClick = clickHandler;
             NGUITools.SetActive(_pin.gameObject, true);
         }

@@ -48,11 +48,10 @@ namespace Dramevio.GameEntity.Properties
             get { return _currentSpill; }
             set
             {
-                // Out of range values are clamped and stored without rescaling the spill.
+                // Out of range values are clamped, so the spill stops at its max or min scale.
                 if (value > 1.0f || value < 0.0f)
                 {
-                    _currentSpill = Mathf.Clamp01(value);
-                    return;
+                    value = Mathf.Clamp01(value);
                 }
                 // Linear between min and max scale, e.g. min 0.2, max 1.0, value 0.5 gives 0.6;
                 // only x and z change.

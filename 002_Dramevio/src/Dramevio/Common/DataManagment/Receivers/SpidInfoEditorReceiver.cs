@@ -29,8 +29,7 @@ namespace Dramevio.Common.DataManagment.Receivers
         public SpidInfoEditorReceiver(string spid)
             : base(true)
         {
-            // Both requests target the Singapore region.
-            _spidInfoChinese = new SpidInfoRequest(spid, SpidInfoRequest.Region.Singapore);
+            _spidInfoChinese = new SpidInfoRequest(spid, SpidInfoRequest.Region.Chinese);
             _spidInfoChinese.OnResponseSuccess += (o, e) => OnSpidInfoRecieved(_spidInfoChinese.Result);
             _spidInfoChinese.OnResponseFailure += OnSpidInfoFailed;
 

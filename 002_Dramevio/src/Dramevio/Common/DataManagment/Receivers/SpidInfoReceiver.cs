@@ -41,7 +41,7 @@ namespace Dramevio.Common.DataManagment.Receivers
                 return;
             }
 
-            _spidInfoChinese = new SpidInfoRequest(AppSettings.Instance.SPID, SpidInfoRequest.Region.Singapore);
+            _spidInfoChinese = new SpidInfoRequest(AppSettings.Instance.SPID, SpidInfoRequest.Region.Chinese);
             _spidInfoChinese.OnResponseSuccess += (o, e) => OnSpidInfoRecieved(_spidInfoChinese.Result);
             _spidInfoChinese.OnResponseFailure += OnSpidInfoFailed;
 

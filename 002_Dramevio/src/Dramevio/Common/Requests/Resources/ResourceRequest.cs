@@ -351,6 +351,7 @@ namespace Dramevio.Common.Requests.Resources
 				{
 					Debug.Log("No partial support! Reloading full");
 					ClearTempCache();
+					_downloadOffset = 0;
 					_isReloading = false;
 				}
 			}
