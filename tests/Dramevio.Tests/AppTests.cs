@@ -134,6 +134,7 @@ namespace Dramevio.Tests
             Do("call AppMessageBoxWidget.OkBtnClick", "type LoginWidget._passwordInput secret", "call LoginWidget._rememberToggle.Set true",
                 "call LoginWidget.SubmitBtnClick");
             Until(At<AppLobbyScene>);
+            Assert.DoesNotContain("secret", PlayerPrefs.GetString(AppSettings.APP_SETTINGS_KEY));
 
             Start();
             Until(At<AppLobbyScene>);

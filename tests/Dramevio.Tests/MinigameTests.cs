@@ -285,17 +285,38 @@ namespace Dramevio.Tests
             Assert.Equal(score, lesson.CurrentScore);
         }
     
-        [Theory]
-        [InlineData(17, 10)]
-        [InlineData(15, 7)]
-        [InlineData(25, 0)]
-        public void PourScoresTheFillNearTheRightValueAndNothingForASpill(int tiltedFrames, int score)
+        private static FillProperty Glass()
         {
             var glass = Thing("glass", new Vector3(0, 0.5f, -2), new Vector3(0.5f, 1, 0.5f), typeof(FillProperty)).GetProperty<FillProperty>();
             Prefab.Set(glass, "_liquid", new GameObject("liquid").AddComponent<LiquidShape>());
             Prefab.Set(glass, "_liquidRenderer", new GameObject("liquid-renderer").AddComponent<Renderer>());
             Prefab.Set(glass, "_spill", new GameObject("spill").transform);
             Prefab.Set(glass, "_spillRenderer", new GameObject("spill-renderer").AddComponent<Renderer>());
+            return glass;
+        }
+
+        [Fact]
+        public void TheSpillScalesFromItsMinToItsMaxAndStaysThereOutOfRange()
+        {
+            var glass = Glass();
+            var spill = GameObject.Find("spill").transform;
+            glass.Init(1f, 0.2f);
+
+            glass.CurrentSpill = 0.5f;
+            Assert.Equal(0.6f, spill.localScale.x, 3);
+            glass.CurrentSpill = 1.5f;
+            Assert.Equal(1f, spill.localScale.x, 3);
+            glass.CurrentSpill = -0.5f;
+            Assert.Equal(0.2f, spill.localScale.x, 3);
+        }
+
+        [Theory]
+        [InlineData(17, 10)]
+        [InlineData(15, 7)]
+        [InlineData(25, 0)]
+        public void PourScoresTheFillNearTheRightValueAndNothingForASpill(int tiltedFrames, int score)
+        {
+            var glass = Glass();
             Thing("bottle", new Vector3(0, 0.5f, 0), new Vector3(0.8f, 1, 0.8f), typeof(DragProperty), typeof(PourProperty));
             var pour = new PourMinigame
             {

@@ -15,6 +15,7 @@ using Dramevio.Common.Localization;
 using Dramevio.Common.Requests.Auth;
 using Dramevio.Common.Requests.Core;
 using Dramevio.Common.Requests.Remote;
+using Dramevio.Common.Requests.Resources;
 using Dramevio.Core;
 using Dramevio.Hospitality.DataManagment.Receivers;
 using Dramevio.Hospitality.Lessons;
@@ -103,6 +104,39 @@ namespace Dramevio.Tests
             var port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             return port;
+        }
+
+        /// <summary>A plain HTTP server on a free port that answers each request from its request line.</summary>
+        private static TcpListener Serve(Func<string, byte[]> reply)
+        {
+            var server = new TcpListener(IPAddress.Loopback, 0);
+            server.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        using (var client = server.AcceptTcpClient())
+                        {
+                            var reader = new StreamReader(client.GetStream());
+                            var answer = reply(reader.ReadLine());
+                            while (!string.IsNullOrEmpty(reader.ReadLine())) { }
+                            client.GetStream().Write(answer, 0, answer.Length);
+                        }
+                    }
+                }
+                catch (SocketException)
+                {
+                }
+            }) { IsBackground = true }.Start();
+            return server;
+        }
+
+        private static byte[] Reply(string status, byte[] body)
+        {
+            var head = "HTTP/1.1 " + status + "\r\nConnection: close\r\nContent-Length: " + body.Length + "\r\n\r\n";
+            return Encoding.ASCII.GetBytes(head).Concat(body).ToArray();
         }
 
         /// <summary>The error dialog: shows each error, then retries (after what the user does) or cancels.</summary>
@@ -228,33 +262,40 @@ namespace Dramevio.Tests
         [Fact]
         public void SpidInfoThatIsNotJsonFailsTheLoad()
         {
-            var portal = new TcpListener(IPAddress.Loopback, 0);
-            portal.Start();
-            new Thread(() =>
-            {
-                var body = "<html>Sign in to the hotel network</html>";
-                var reply = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: text/html\r\nConnection: close\r\nContent-Length: " + body.Length + "\r\n\r\n" + body);
-                try
-                {
-                    while (true)
-                    {
-                        using (var client = portal.AcceptTcpClient())
-                        {
-                            var reader = new StreamReader(client.GetStream());
-                            while (!string.IsNullOrEmpty(reader.ReadLine())) { }
-                            client.GetStream().Write(reply, 0, reply.Length);
-                        }
-                    }
-                }
-                catch (SocketException)
-                {
-                }
-            }) { IsBackground = true }.Start();
+            var portal = Serve(requestLine => Reply("200 OK", Encoding.ASCII.GetBytes("<html>Sign in to the hotel network</html>")));
             HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)portal.LocalEndpoint).Port);
 
             Assert.False(Load(DataLoadingType.CancelOnError, new Dialog(), new SpidInfoReceiver()));
             Assert.Null(App.Instance.SpidInfo);
             portal.Stop();
+        }
+
+        [Fact]
+        public void SpidInfoComesFromTheChineseRegionWhenTheSingaporeOneCannotServeIt()
+        {
+            var spidInfo = new HttpClient().GetByteArrayAsync("http://sg.api-server.example/service/getSpidInfo.jsp?spid=" + AppSettings.Instance.SPID).Result;
+            var regions = Serve(requestLine => requestLine.Contains("//cn.") ? Reply("200 OK", spidInfo) : Reply("503 Service Unavailable", new byte[0]));
+            HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)regions.LocalEndpoint).Port);
+
+            Load(new SpidInfoReceiver());
+            Assert.Equal(Host, App.Instance.ServerInfo.apiHost);
+            regions.Stop();
+        }
+
+        [Fact]
+        public void AServerThatIgnoresTheRangeSendsTheWholeFileInPlaceOfThePart()
+        {
+            var body = Encoding.ASCII.GetBytes("the whole file, from its first byte");
+            var media = Serve(requestLine => Reply("200 OK", body));
+            HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)media.LocalEndpoint).Port);
+            var path = Path.Combine(Application.persistentDataPath, "whole.bin");
+            File.WriteAllBytes(path + ".part", new byte[8]);
+            var request = new ResourceRequest("http://media.example/whole.bin", path);
+
+            Load(request.WrapInReceiver());
+            Assert.Equal(body, File.ReadAllBytes(path));
+            Assert.Equal(1f, request.Progress);
+            media.Stop();
         }
 
         [Fact]
