@@ -106,7 +106,9 @@ namespace Dramevio.Tests
             return port;
         }
 
-        /// <summary>A plain HTTP server on a free port that answers each request from its request line.</summary>
+        /// <summary>
+        /// A plain HTTP server on a free port, made the process proxy, that answers each request from its request line.
+        /// </summary>
         private static TcpListener Serve(Func<string, byte[]> reply)
         {
             var server = new TcpListener(IPAddress.Loopback, 0);
@@ -130,6 +132,7 @@ namespace Dramevio.Tests
                 {
                 }
             }) { IsBackground = true }.Start();
+            HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port);
             return server;
         }
 
@@ -263,7 +266,6 @@ namespace Dramevio.Tests
         public void SpidInfoThatIsNotJsonFailsTheLoad()
         {
             var portal = Serve(requestLine => Reply("200 OK", Encoding.ASCII.GetBytes("<html>Sign in to the hotel network</html>")));
-            HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)portal.LocalEndpoint).Port);
 
             Assert.False(Load(DataLoadingType.CancelOnError, new Dialog(), new SpidInfoReceiver()));
             Assert.Null(App.Instance.SpidInfo);
@@ -275,7 +277,6 @@ namespace Dramevio.Tests
         {
             var spidInfo = new HttpClient().GetByteArrayAsync("http://sg.api-server.example/service/getSpidInfo.jsp?spid=" + AppSettings.Instance.SPID).Result;
             var regions = Serve(requestLine => requestLine.Contains("//cn.") ? Reply("200 OK", spidInfo) : Reply("503 Service Unavailable", new byte[0]));
-            HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)regions.LocalEndpoint).Port);
 
             Load(new SpidInfoReceiver());
             Assert.Equal(Host, App.Instance.ServerInfo.apiHost);
@@ -287,7 +288,6 @@ namespace Dramevio.Tests
         {
             var body = Encoding.ASCII.GetBytes("the whole file, from its first byte");
             var media = Serve(requestLine => Reply("200 OK", body));
-            HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)media.LocalEndpoint).Port);
             var path = Path.Combine(Application.persistentDataPath, "whole.bin");
             File.WriteAllBytes(path + ".part", new byte[8]);
             var request = new ResourceRequest("http://media.example/whole.bin", path);
